@@ -1,0 +1,53 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WW2TFireAttackEventSSR0002 : WW2TFireAttackEvent
+{
+	private ScenarioSpecialRule ssR;
+	private string affectedSide;
+
+	public static int DATA_AFFECTED_SIDE;
+
+	public WW2TFireAttackEventSSR0002()
+	{
+	}
+
+	public WW2TFireAttackEventSSR0002(bool isBlocking_, string previousActor_, FireAttack fireAttack_, FireGroup fireGroup_, string phaseName_, ScenarioSpecialRule ssR_)
+		: base(isBlocking_, previousActor_, fireAttack_, fireGroup_, phaseName_)
+	{
+		ssR = ssR_;
+	}
+
+	public override void IsInitialized()
+	{
+		base.IsInitialized();
+		affectedSide = (string)ssR.data[DATA_AFFECTED_SIDE];
+	}
+
+	public override void Display()
+	{
+		base.Display();
+		if (!(actor != affectedSide) && fireAttack.weaponType == FireAttackWeaponType.Small && fireAttack.originalDR == 12 && !((RallyPhaseSSR0001)ww2t.scenarioPlayer.rallyPhase).HasAmmunitionBoatArrived())
+		{
+			List<Unit> list = ww2t.dice.RandomSelectUnits(fireGroup.mmcs);
+			foreach (Unit item in list.ToArray())
+			{
+				List<Unit> list2 = item.ReplaceUnit();
+				ViewEvent viewEvent = new ViewEvent(item.location);
+				viewEvent.AddLine();
+				viewEvent.AddValue("Unit replaced due to Ammunition Shortage", Color.black);
+				viewEvent.AddValue(item.nationality, Color.blue);
+				viewEvent.AddLine();
+				viewEvent.AddValue("Affected unit #" + item.id);
+				viewEvent.AddLine();
+				string text = string.Empty;
+				foreach (Unit item2 in list2)
+				{
+					text += "#" + item2.id + " ";
+				}
+				viewEvent.AddValue("Replaced by " + text);
+				ww2t.game.vM.Display("ShowEvent", new object[1] { viewEvent });
+			}
+		}
+	}
+}

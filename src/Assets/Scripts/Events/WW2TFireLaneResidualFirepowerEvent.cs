@@ -1,0 +1,39 @@
+public class WW2TFireLaneResidualFirepowerEvent : WW2TEvent
+{
+	public int originLocationID;
+
+	private Location location;
+
+	public WW2TFireLaneResidualFirepowerEvent()
+	{
+	}
+
+	public WW2TFireLaneResidualFirepowerEvent(bool isBlocking_, string previousActor_, Location originLocation_)
+		: base(isBlocking_, previousActor_)
+	{
+		originLocationID = originLocation_.id;
+	}
+
+	public override void IsInitialized()
+	{
+		base.IsInitialized();
+		location = ww2t.map.GetLocationByID(originLocationID);
+		hasBeenDisplayed = false;
+	}
+
+	public override void Free()
+	{
+		ww2t.scenario.actor = previousActor;
+		ww2t.scenarioPlayer.GetCurrentPhase().Refresh();
+	}
+
+	public override void Display()
+	{
+		FireLaneResidualFirepower[] array = location.GetFireLaneResidualFirepowers().ToArray();
+		foreach (FireLaneResidualFirepower fireLaneResidualFirepower in array)
+		{
+			fireLaneResidualFirepower.Resolve();
+		}
+		hasBeenDisplayed = true;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CounterRaycastIdentifier : MonoBehaviour {
+
+	public int counterID;
+}

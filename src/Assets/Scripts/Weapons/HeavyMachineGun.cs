@@ -1,0 +1,66 @@
+using UnityEngine;
+
+public class HeavyMachineGun : SupportWeapon
+{
+    public HeavyMachineGun()
+    {
+    }
+
+    public HeavyMachineGun(string nationality_, string owner_, SWCapability cap, int locationID_)
+    {
+        nationality = nationality_;
+        setupCondition = SetupCondition.DEFAULT();
+        owner = owner_;
+        variant = cap.variant;
+        fp = cap.fp;
+        range = cap.range;
+        pp = cap.pp;
+        rateOfFire = cap.rateOfFire;
+        repairNumber = cap.repairNumber;
+        breakdownNumber = cap.breakdownNumber;
+        removalNumber = cap.removalNumber;
+        locationID = locationID_;
+    }
+
+    public override void IsInitialized()
+    {
+        base.IsInitialized();
+        sprayingFire = true;
+    }
+
+    public override bool HasCoveredArc()
+    {
+        return true;
+    }
+
+    public override bool HasFirepower()
+    {
+        // first check the other mandatory disabling factors common for all gun types
+        if (isMalfunctioned){return false;}
+
+        // then the special cases for the different nationalities
+        if(nationality == Scenario.NATIONALITY_GERMAN) // German HMGs can not be dismantled, hence no need to check here
+            return true;
+        
+        if(isDismantled) 
+            return false;
+
+        return true;
+    }
+
+    public override float GetFP()
+    {
+        if (nationality == Scenario.NATIONALITY_GERMAN && isDismantled)
+            return 3;
+        
+        return fp;
+    }
+
+    public override float GetRange()
+    {
+        if (nationality == Scenario.NATIONALITY_GERMAN && isDismantled)
+            return 8;
+
+        return range;
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class InfantryHowitzer : Gun
+{
+	public InfantryHowitzer()
+	{}
+
+	public override void IsInitialized()
+	{
+		base.IsInitialized();
+	}
+}

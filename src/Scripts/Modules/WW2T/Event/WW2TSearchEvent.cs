@@ -1,0 +1,90 @@
+using UnityEngine;
+using System.Xml.Serialization;
+
+public class WW2TSearchEvent : WW2TEvent {
+
+  // serialized:
+  public int						originLocationID;
+  public int						searchableHexesOtherThanOwn;	// 1/2/3 based on ground, edges considered
+
+  public int						originalDr;			// ground level conversion chart, full played DR
+  public int						drm;
+  public int						finalDr;
+
+  // not serialize:
+  private PerformSearchRule			performSearchRule;
+  private bool						haveRulesBeenAdded;
+
+  private MovingStack				movingStack;
+  private Location					originLocation;
+
+  public WW2TSearchEvent() {
+  }
+
+  public WW2TSearchEvent(bool isBlocking_, string previousActor_, Location originLocation_, int searchableHexesOtherThanOwn_, int originalDr_, int finalDr_, int drm_) : base(isBlocking_, previousActor_) {
+	originLocationID = originLocation_.id;
+	originLocation = originLocation_;
+	originalDr = originalDr_;
+	finalDr = finalDr_;
+	drm = drm_;
+	searchableHexesOtherThanOwn = searchableHexesOtherThanOwn_;
+    haveRulesBeenAdded = false;
+  }
+
+  public override void IsInitialized() {
+	base.IsInitialized();
+	originLocation = ww2t.map.GetLocationByID(originLocationID);
+	movingStack = ww2t.scenario.GetLastMovingStackAtLocation(originLocation);
+	hasBeenDisplayed = false;
+  }
+  
+  public override void Block() {
+	if (isBlocking) {
+      if (!haveRulesBeenAdded) {
+        AddRules();
+      }
+      vM.Display("EnableEventSearchMenu", new object[] { ww2t.scenario.actor == ww2t.guiActor });
+	}
+  }
+
+  private void AddRules() {
+    performSearchRule = new PerformSearchRule(ww2t.scenarioPlayer.GetCurrentPhase(), this);
+    ww2t.scenarioPlayer.GetCurrentPhase().AddRule(performSearchRule);
+    haveRulesBeenAdded = true;
+  }
+
+  public override void Free() {
+    ww2t.scenarioPlayer.GetCurrentPhase().RemoveRule(performSearchRule);
+    ww2t.scenarioPlayer.UnblockEvent(this);
+    ww2t.scenario.actor = previousActor;
+	ww2t.scenarioPlayer.GetCurrentPhase().Refresh();
+  }
+
+  public MovingStack GetMovingStack() {
+    return movingStack;
+  }
+
+  public override void Display() {
+    if (isBlocking) {
+      ViewEvent v = new ViewEvent(originLocation);
+
+	  v.AddLine();
+	  v.AddValue("Search for concealed Units (1 MF)", Color.white);
+	  v.AddValue(ww2t.scenario.GetNationalityBySide(ww2t.scenario.attacker), Color.blue);
+	  v.AddLine();
+	  v.AddValue("dr " + originalDr + " + " + drm + " (drm) = " + finalDr);
+	  v.AddLine();
+      v.AddValue("Searchable Hexes: "+searchableHexesOtherThanOwn+" + occupied Hex");
+	  v.AddLine();
+	  
+	  v.AddValue("Units");
+      foreach (Unit unit in movingStack.GetUnits()) {
+	    v.AddValue(" #" + unit.id);
+	  }
+
+      ww2t.game.vM.Display("ShowEventColored", new object[] { v, Game.EVENT_RED });
+      hasBeenDisplayed = true;
+    }
+  }
+
+}
