@@ -108,7 +108,7 @@ public class HalfSquad : MMC {
 		}
 		else {
 			string newVariant = ww2t.nationalCapabilitiesChart.GetMMCReplacementVariant(nationality, clazz, typeof(Squad).ToString(), variant);
-			MMCCapability cap = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality, newClazz, typeof(Squad).ToString(), newVariant);
+			MMCCapability cap = ww2t.nationalCapabilitiesChart.GetMMCCapability(nationality, newClazz, typeof(HalfSquad).ToString(), newVariant);
 			HalfSquad halfSquad = new HalfSquad(this, cap, COPY_WITH_SUPPORT_WEAPONS);
 			ww2t.scenario.AddCounter(halfSquad);
 			returnedUnits.Add(halfSquad);

@@ -85,7 +85,7 @@ public class Leader : SMC {
 		else {
 			Debug.Log("normal replacement");
 			string newLeadershipDRM = ww2t.nationalCapabilitiesChart.GetSMCReplacementLeadershipDRM(nationality, typeof(Leader).ToString(), morale.ToString(), leadershipDRM.ToString());
-			SMCCapability cap = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality, typeof(Squad).ToString(), newMorale, newLeadershipDRM);
+			SMCCapability cap = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality, typeof(Leader).ToString(), newMorale, newLeadershipDRM);
 			morale = cap.morale;
 			leadershipDRM = cap.leadershipDRM;
 			returnedUnits.Add(this);

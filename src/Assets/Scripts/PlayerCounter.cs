@@ -77,7 +77,7 @@ public class PlayerCounter : Counter {
 		return ww2t.scenario.turn >= setupCondition.turn && owner == ww2t.scenario.attacker;
 	}
 
-	public void Report(object[] parameters) {
+	public void Report(params object[] parameters) {
 		string result = string.Empty;
 		object[] array = parameters;
 		for (int i = 0; i < array.Length; i++) {

@@ -169,9 +169,9 @@ public class ScenarioPlayer : AbstractFact
 			match = new Match (matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, false);
 			match.lastSave = wanMatchLastSave;
 			match.lastAutosave = wanMatchLastAutoSave;
-			match.scenario = Scenario.LoadScenario (scenarioFileNameChoice, vM, out scenarioMD5, fromAutosave?Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE]:Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
+			match.scenario = Scenario.LoadScenario (scenarioFileNameChoice, vM, ref scenarioMD5, fromAutosave?Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE]:Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
 		} else {
-			match = Match.Load (vM, matchFileNameChoice, out scenarioMD5, fromAutosave);
+			match = Match.Load (vM, matchFileNameChoice, ref scenarioMD5, fromAutosave);
 		}
 		StartMatchInternal (Game.GetRandomSeed(), match, scenarioMD5, "v0.2.05a");
 	}
@@ -180,14 +180,14 @@ public class ScenarioPlayer : AbstractFact
 	{
 		Match match;
 		if (multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_HOTSEAT) {
-			match = Match.Load (vM, matchFileNameChoice, out scenarioMD5, fromAutosave);
+			match = Match.Load (vM, matchFileNameChoice, ref scenarioMD5, fromAutosave);
 		} else {
 			// is LAN game type
 			if (masterOrClientChoice == MULTIPLAYER_ROLE_MASTER) {
-				match = Match.Load (vM, matchFileNameChoice, out scenarioMD5, fromAutosave);
+				match = Match.Load (vM, matchFileNameChoice, ref scenarioMD5, fromAutosave);
 			} else {
 				match = new Match (matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, true);
-				match.scenario = Scenario.LoadScenario (scenarioFileNameChoice, vM, out scenarioMD5, fromAutosave?Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE]:Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
+				match.scenario = Scenario.LoadScenario (scenarioFileNameChoice, vM, ref scenarioMD5, fromAutosave?Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE]:Game.CONFIG[Game.CONFIG_DIR_SCENARIOS]);
 				if (multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
 					match.lastSave = wanMatchLastSave;
 					match.lastAutosave = wanMatchLastAutoSave;
@@ -200,7 +200,7 @@ public class ScenarioPlayer : AbstractFact
 	public void StartMatch (byte[] utf8ByteArray, int randomSeed, string otherPlayersGameVersion)
 	{
 		Match match = new Match (matchFileNameChoice, scenarioFileNameChoice, attackerOrDefenderChoice, true);
-		match.scenario = Scenario.CreateScenario (utf8ByteArray, vM, out scenarioMD5);
+		match.scenario = Scenario.CreateScenario (utf8ByteArray, vM, ref scenarioMD5);
 		if (multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN) {
 			match.lastSave = wanMatchLastSave;
 			match.lastAutosave = wanMatchLastAutoSave;
@@ -260,7 +260,7 @@ public class ScenarioPlayer : AbstractFact
 	public void Command_CreateMatch (string actor, string matchName, string scenarioName, string role)
 	{
 		Match match = new Match (matchName, scenarioName, role);
-		Match.SaveAs (match, match.name, vM, out scenarioMD5);
+		Match.SaveAs (match, match.name, vM, ref scenarioMD5);
 	}
 
 	public void Command_Play (string actor, string filename, string fromAutosave)
@@ -500,19 +500,19 @@ public class ScenarioPlayer : AbstractFact
 
 	public void SaveMatch ()
 	{
-		Match.Save (ww2t.match, vM, out scenarioMD5, false);
+		Match.Save (ww2t.match, vM, ref scenarioMD5, false);
 		VerifyScenarioHash();
 	}
 
 	public void SaveMatchAs (string filename)
 	{
-		Match.SaveAs (ww2t.match, filename, vM, out scenarioMD5);
+		Match.SaveAs (ww2t.match, filename, vM, ref scenarioMD5);
 		VerifyScenarioHash ();
 	}
 
 	private void AutoSaveMatch (string actor)
 	{
-		Match.Save (ww2t.match, vM, out scenarioMD5, true);
+		Match.Save (ww2t.match, vM, ref scenarioMD5, true);
 		VerifyScenarioHash();
 	}
 

@@ -14,7 +14,7 @@ public class ConcealmentCheck {
 		CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(mS.GetUnits(), limitTo16Hexes, losMustBeUnobstructed, mS.HasTrenchMovedDuringLastMove());
 	}
 
-	public void CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(List<Unit> units, bool limitTo16Hexes, bool losMustBeUnobstructed = false, bool isAssaulting = false) {
+	public void CheckLossWhileInLOSOfGoodOrderEnemyGroundUnit(List<Unit> units, bool limitTo16Hexes = true, bool losMustBeUnobstructed = false, bool isAssaulting = false) {
 		foreach (Unit u in units) {
 			// Every unit in a stack is assaulting (or has been flagged as such)
 			if (!isAssaulting) {

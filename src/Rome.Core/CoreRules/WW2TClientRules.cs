@@ -317,7 +317,7 @@ public class ReassembleSWRule : AbstractPhaseRule
     private SupportWeapon sw;
     private Infantry infantry;
     private WW2TSetupUnitsEvent setupUnitsEvent;
-    public ReassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_)
+    public ReassembleSWRule(Phase phase_, WW2TEvent ww2tEvent_ = null) : base(phase_)
     {
         this.priority = 180;
         if (ww2tEvent_ != null)

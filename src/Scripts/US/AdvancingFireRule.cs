@@ -294,7 +294,7 @@ public class AdvancingFireRule : AbstractPhaseRule
 
 		if (can)
 		{
-		    if (fireAttack.weaponType == FireAttack.WEAPON_TYPE_INFANTRY)
+		    if (fireAttack.weaponType == FireAttackWeaponType.SmallArms)
 		    {
 			    ww2t.scenario.QueueEventFirst((WW2TFireAttackEvent)ww2t.scenarioPlayer.LoadClassDynamically(typeof(WW2TFireAttackEvent).ToString(), new object[] {WW2TEvent.NON_BLOCKING, actor, fireAttack, fireGroup, ww2t.scenario.phaseName}));
 

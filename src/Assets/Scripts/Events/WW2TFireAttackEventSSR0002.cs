@@ -27,7 +27,7 @@ public class WW2TFireAttackEventSSR0002 : WW2TFireAttackEvent
 	public override void Display()
 	{
 		base.Display();
-		if (!(actor != affectedSide) && fireAttack.weaponType == FireAttackWeaponType.Small && fireAttack.originalDR == 12 && !((RallyPhaseSSR0001)ww2t.scenarioPlayer.rallyPhase).HasAmmunitionBoatArrived())
+		if (!(actor != affectedSide) && fireAttack.weaponType == FireAttackWeaponType.SmallArms && fireAttack.originalDR == 12 && !((RallyPhaseSSR0001)ww2t.scenarioPlayer.rallyPhase).HasAmmunitionBoatArrived())
 		{
 			List<Unit> list = ww2t.dice.RandomSelectUnits(fireGroup.mmcs);
 			foreach (Unit item in list.ToArray())

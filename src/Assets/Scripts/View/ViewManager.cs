@@ -110,7 +110,7 @@ public class ViewManager
         }
     }
 
-    public void Display(string method, object[] paras)
+    public void Display(string method, params object[] paras)
     {
         try
         {
@@ -181,7 +181,7 @@ public class ViewManager
         canvas.sortingLayerName = "DialogUI";
     }
 
-    public void CancelDialog(int id)
+    public void CancelDialog(int id = 0)
     {
         if(dialogs.Count > 0)
         {            

@@ -8,7 +8,7 @@ public class SetupAssignSWRule : AbstractPhaseRule {
 	
 	private SetupArea setupArea;
 	
-	public SetupAssignSWRule( Phase phase_, WW2TEvent ww2tEvent_ ) : base( phase_ ) {
+	public SetupAssignSWRule( Phase phase_, WW2TEvent ww2tEvent_ = null ) : base( phase_ ) {
 		priority = 160;
 		ww2tEvent = ww2tEvent_;
 	}

@@ -13,7 +13,7 @@ public class SetupUnitRule : AbstractPhaseRule {
 	
 	private bool addConcealmentPoint;
 
-	public SetupUnitRule( Phase phase_, WW2TEvent ww2tEvent_ ) : base( phase_ ) {
+	public SetupUnitRule( Phase phase_, WW2TEvent ww2tEvent_ = null ) : base( phase_ ) {
 		priority = 160;
 		ww2tEvent = ww2tEvent_;
 	}

@@ -19,7 +19,7 @@ public class ThrowDCRule : AbstractPhaseRule
 	private static int PHASE_CASE_DEFENSIVEFIRE = 2;
 	private static int PHASE_CASE_FIRSTFIRE = 3;
 
-	public ThrowDCRule(Phase phase_, WW2TEvent ww2tEvent_) : base(phase_)
+	public ThrowDCRule(Phase phase_, WW2TEvent ww2tEvent_ = null) : base(phase_)
 	{
 		this.priority = 160;
 		this.ww2tEvent = ww2tEvent_;

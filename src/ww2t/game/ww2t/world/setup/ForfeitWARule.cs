@@ -8,7 +8,7 @@ public class ForfeitWARule : AbstractPhaseRule
 	private List<Unit> units;
 	private WW2TSetupUnitsEvent setupUnitsEvent;
 
-	public ForfeitWARule(Phase phase_, WW2TEvent ww2tEvent_)
+	public ForfeitWARule(Phase phase_, WW2TEvent ww2tEvent_ = null)
 		: base(phase_)
 	{
 		this.priority = 150;

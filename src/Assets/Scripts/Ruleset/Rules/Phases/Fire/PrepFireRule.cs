@@ -343,7 +343,7 @@ public class PrepFireRule : AbstractPhaseRule
         if (worked)
         {
             //spawn the complex event: Attack, with the OIP, FF and FFTL present in the2 FAs
-            if (fireAttack.weaponType == FireAttackType.PrepFire)
+            if (fireAttack.weaponType == FireAttackWeaponType.SmallArms)
             {
                 //spawn the atk event
                 ww2t.scenario.QueueEventFirst((WW2TFireAttackEvent)ww2t.scenarioPlayer.LoadClassDynamically(typeof(WW2TFireAttackEvent).ToString(), new object[] { WW2TEvent.NON_BLOCKING, actor, fireAttack, fireGroup, ww2t.scenario.phaseName }));

@@ -131,7 +131,7 @@ public class MovementPhase : AbstractPhase {
 					} else {
 						if (!rout && toHex.terrain.Is(typeof(Road)) && !toHex.HasRubble() && !u.location.HasRubble()) {
 							LocationDirection ld = fromHex.GetLocationDirectionTo(toHex);
-							HexSide hs = u.hex.GetHexSideByDirection(ld);
+							HexSide hs = u.hex.GetHexSideByDirection((Direction)ld);
 							if (hs != null && hs.terrain.Is(typeof(Road))) {
 								roadBonusCouldApply = true;
 							}

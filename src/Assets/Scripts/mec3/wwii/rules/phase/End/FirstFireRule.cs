@@ -326,7 +326,7 @@ public class FirstFireRule : AbstractPhaseRule
         bool result = Test(actor);
         if (result)
         {
-            if (fireAttack.weaponType == WeaponType.SW)
+            if (fireAttack.weaponType == FireAttackWeaponType.SmallArms)
             {
                 ww2t.scenario.QueueEventFirst((WW2TFireAttackEvent)ww2t.scenarioPlayer.LoadClassDynamically(typeof(WW2TFireAttackEvent).ToString(), new object[] { WW2TEvent.NON_BLOCKING, actor, fireAttack, fireGroup, ww2t.scenario.phaseName }));
                 foreach (SupportWeapon sw in fireGroup.sws)

@@ -1,0 +1,6 @@
+public enum InspectorCountersViewMode {
+	Off,
+	Counters,
+	Properties,
+	Report
+}

@@ -1,0 +1,9 @@
+public enum SpriteAnimationType
+{
+    Fade,
+    Scale,
+    Rotate,
+    Translate,
+    Blend,
+    Animate
+}

@@ -1,0 +1,6 @@
+public enum LogFileMode
+{
+    Stopped,
+    Running,
+    Paused
+}

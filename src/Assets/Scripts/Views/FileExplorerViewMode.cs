@@ -1,0 +1,10 @@
+public enum FileExplorerViewMode {
+	LoadMap,
+	SaveMapAs,
+	LoadScenario,
+	LoadMatch,
+	SelectScenarioOffline,
+	SelectScenarioOnline,
+	LoadLog,
+	WriteLog
+}

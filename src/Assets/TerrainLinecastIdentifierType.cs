@@ -1,0 +1,7 @@
+public enum TerrainLinecastIdentifierType
+{
+    Location,
+    HexSide,
+    HexVertex,
+    HexSideTerrain
+}

@@ -1,0 +1,4 @@
+public enum HexBuilderViewMode {
+	None,
+	LocationSelected
+}

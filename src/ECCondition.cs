@@ -1,0 +1,6 @@
+/// <summary>
+/// Environmental condition (EC) of the scenario
+/// </summary>
+public enum ECCondition {
+  Moderate
+}

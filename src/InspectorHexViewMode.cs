@@ -1,0 +1,4 @@
+public enum InspectorHexViewMode {
+	PropertiesOff,
+	PropertiesOn
+}

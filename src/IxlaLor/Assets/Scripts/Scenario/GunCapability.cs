@@ -1,0 +1,11 @@
+public class GunCapability
+{
+    public string type;
+    public string variant;
+
+    // --- constructor ---
+
+    public GunCapability()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+public interface Rule : Fact
+{
+	bool Test_UI(string actor);
+}

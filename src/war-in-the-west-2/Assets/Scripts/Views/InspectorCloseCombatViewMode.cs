@@ -1,0 +1,5 @@
+public enum InspectorCloseCombatViewMode
+{
+    Off,
+    On
+}

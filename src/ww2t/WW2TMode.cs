@@ -1,0 +1,9 @@
+public enum WW2TMode
+{
+    Undetermined,
+    ScenarioPlayer,
+    Scenario,
+    MapEditor,
+    ScenarioEditor,
+    Dialog
+}

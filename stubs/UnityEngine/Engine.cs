@@ -1,0 +1,455 @@
+// Plain stand-in for Unity's API (no engine, no rendering): the frame loop and the input, as a person at the screen
+// would give it, one line at a time. The host's entry; nothing in the game calls it.
+// Input lines: click <label>, hover <label> (`\n` in a label for a line break), key <KeyCode>, type <text>,
+// wait <frames>, screen. `screen` prints the active objects that show something, indented two spaces a level:
+// "[Button] label", "[Button, disabled] label", "[InputField] text", "Text: text", or the name of an object above them.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class Engine
+    {
+        internal const float deltaTime = 1f / 30f;
+
+        internal class Invocation
+        {
+            public MonoBehaviour owner;
+            public string method;
+            public float at, rate;
+        }
+
+        internal static readonly List<Transform> roots = new List<Transform>();
+        internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static readonly List<Object> toDestroy = new List<Object>();
+        internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+        internal static bool quit;
+        static GameObject hovered;
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+
+        public static TextWriter Out = Console.Out;
+
+        // Reads input line by line; each line is acted on, then one frame runs. Ends at end of input or Application.Quit().
+        public static void Run(TextReader input)
+        {
+            string line;
+            while (!quit && (line = input.ReadLine()) != null) Execute(line);
+        }
+
+        // Acts on one input line, then runs one frame (the very first frame runs before it, as a person sees the screen
+        // only once it is drawn).
+        public static void Execute(string line)
+        {
+            if (Time.frameCount == 0) Frame();
+            string[] words = line.Trim().Split(new[] { ' ' }, 2);
+            string arg = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "": break;
+                case "click": Click(arg.Replace("\\n", "\n")); break;
+                case "hover": Hover(arg.Replace("\\n", "\n")); break;
+                case "key":
+                    if (Enum.TryParse(arg, out KeyCode key)) keysDown.Add(key);
+                    else Out.WriteLine("no such key: " + arg);
+                    break;
+                case "type": TypeText(arg); break;
+                case "wait":
+                    if (!int.TryParse(arg, out int frames)) Out.WriteLine("not a number of frames: " + arg);
+                    for (int i = 1; i < frames; i++) Frame();
+                    break;
+                case "screen": Out.Write(ScreenText()); break;
+                default: Out.WriteLine("unknown input: " + line); break;
+            }
+            Frame();
+        }
+
+        // One frame: Start of new components, Update, due invokes, coroutines, LateUpdate, then the destroys.
+        public static void Frame()
+        {
+            Time.frameCount++;
+            Time.time += deltaTime;
+            for (bool any = true; any; )
+            {
+                any = false;
+                foreach (MonoBehaviour mb in behaviours.ToArray())
+                {
+                    if (!mb.started && mb.awoken && IsLive(mb))
+                    {
+                        mb.started = any = true;
+                        Call(mb, "Start");
+                    }
+                }
+            }
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && IsLive(mb)) Call(mb, "Update");
+            }
+            foreach (Invocation i in invokes.ToArray())
+            {
+                if (i.at > Time.time || !invokes.Contains(i) || !IsLive(i.owner)) continue;
+                i.at += i.rate;
+                if (i.rate <= 0) invokes.Remove(i);
+                Call(i.owner, i.method);
+            }
+            foreach (Coroutine c in coroutines.ToArray())
+            {
+                if (c.startFrame < Time.frameCount && c.resumeAt <= Time.time && coroutines.Contains(c)) Guard(c.Step);
+            }
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (mb.started && IsLive(mb)) Call(mb, "LateUpdate");
+            }
+            while (toDestroy.Count > 0)
+            {
+                Object o = toDestroy[0];
+                toDestroy.RemoveAt(0);
+                if (!o.destroyed) DestroyNow(o);
+            }
+            keysUp.Clear();
+            keysUp.UnionWith(keysDown);
+            keysDown.Clear();
+        }
+
+        // Drops every object and all static state (Out stays as it is).
+        public static void Reset()
+        {
+            roots.Clear();
+            behaviours.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            toDestroy.Clear();
+            keysDown.Clear();
+            keysUp.Clear();
+            quit = false;
+            hovered = null;
+            Time.time = 0f;
+            Time.frameCount = 0;
+            Random.seed = 0;
+            Resources.loaded.Clear();
+        }
+
+        // Calls a named method (any visibility) on every live MonoBehaviour of all objects, as messages are sent.
+        internal static void Broadcast(string methodName, params object[] args)
+        {
+            foreach (MonoBehaviour mb in behaviours.ToArray())
+            {
+                if (IsLive(mb)) Call(mb, methodName, args);
+            }
+        }
+
+        // Calls a named method on every MonoBehaviour of one object.
+        internal static void SendMessage(GameObject go, string methodName, params object[] args)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb) Call(mb, methodName, args);
+            }
+        }
+
+        internal static bool IsLive(MonoBehaviour mb)
+        {
+            return !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;
+        }
+
+        // Calls the instance method of that name and argument count if the type has one (found by reflection, cached
+        // per type); an exception is reported on Out and the frame goes on, as in Unity.
+        internal static void Call(object target, string name, params object[] args)
+        {
+            (Type, string, int) k = (target.GetType(), name, args.Length);
+            if (!methods.TryGetValue(k, out MethodInfo m))
+            {
+                for (Type t = k.Item1; t != null && m == null; t = t.BaseType)
+                {
+                    foreach (MethodInfo c in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (c.Name == name && c.GetParameters().Length == args.Length) m = c;
+                    }
+                }
+                methods[k] = m;
+            }
+            if (m != null) Guard(() => m.Invoke(target, args));
+        }
+
+        internal static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Out.WriteLine("Exception: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
+            }
+        }
+
+        internal static void Register(MonoBehaviour mb)
+        {
+            behaviours.Add(mb);
+        }
+
+        internal static void Awaken(MonoBehaviour mb)
+        {
+            if (mb.awoken) return;
+            mb.awoken = true;
+            Call(mb, "Awake");
+            if (IsLive(mb)) Call(mb, "OnEnable");
+        }
+
+        // The object has become active in the hierarchy: its components (and its active children's) wake or are enabled.
+        internal static void Activate(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || mb.destroyed) continue;
+                if (!mb.awoken) Awaken(mb);
+                else if (mb.enabled) Call(mb, "OnEnable");
+            }
+            foreach (Transform t in go.transform.children.ToArray())
+            {
+                if (t.gameObject.activeSelf) Activate(t.gameObject);
+            }
+        }
+
+        // The object is no longer active in the hierarchy: its components are disabled and their coroutines stop.
+        internal static void Deactivate(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+            {
+                if (!(c is MonoBehaviour mb) || !mb.awoken || mb.destroyed) continue;
+                if (mb.enabled) Call(mb, "OnDisable");
+                coroutines.RemoveAll(co => co.owner == mb);
+            }
+            foreach (Transform t in go.transform.children.ToArray())
+            {
+                if (t.gameObject.activeSelf) Deactivate(t.gameObject);
+            }
+        }
+
+        static void DestroyNow(Object o)
+        {
+            if (o is GameObject go)
+            {
+                if (go.activeInHierarchy) Deactivate(go);
+                DestroyTree(go);
+                go.transform.AttachTo(null);
+                roots.Remove(go.transform);
+            }
+            else if (o is Component c && !(c is Transform))
+            {
+                if (c is MonoBehaviour mb && IsLive(mb) && mb.awoken) Call(mb, "OnDisable");
+                c.gameObject.components.Remove(c);
+                Forget(c);
+            }
+            else o.destroyed = true;
+        }
+
+        static void DestroyTree(GameObject go)
+        {
+            foreach (Transform t in go.transform.children.ToArray()) DestroyTree(t.gameObject);
+            foreach (Component c in go.components) Forget(c);
+            go.destroyed = true;
+        }
+
+        static void Forget(Component c)
+        {
+            if (c is MonoBehaviour mb)
+            {
+                if (mb.awoken) Call(mb, "OnDestroy");
+                behaviours.Remove(mb);
+                coroutines.RemoveAll(co => co.owner == mb);
+                invokes.RemoveAll(i => i.owner == mb);
+            }
+            c.destroyed = true;
+        }
+
+        // The stand-in's own components (Text, Camera, ...) are added on lookup when missing; the game's are not.
+        internal static bool IsStandIn(Type type)
+        {
+            return type.Assembly == typeof(Engine).Assembly && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract;
+        }
+
+        internal static T FindInChildren<T>(Transform t)
+        {
+            foreach (Component c in t.gameObject.components)
+            {
+                if (c is T found && !c.destroyed) return found;
+            }
+            foreach (Transform child in t.children)
+            {
+                T found = FindInChildren<T>(child);
+                if (found != null) return found;
+            }
+            return default(T);
+        }
+
+        internal static List<Transform> AllTransforms()
+        {
+            List<Transform> all = new List<Transform>();
+            foreach (Transform r in roots.ToArray()) AddTree(r, all);
+            return all;
+        }
+
+        static void AddTree(Transform t, List<Transform> all)
+        {
+            if (t.destroyed) return;
+            all.Add(t);
+            foreach (Transform c in t.children) AddTree(c, all);
+        }
+
+        internal static bool EndsWithPath(Transform t, string[] parts, bool rooted)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+            {
+                if (t == null || t.name != parts[i]) return false;
+            }
+            return !rooted || t == null;
+        }
+
+        static List<GameObject> ActiveObjects()
+        {
+            return AllTransforms().ConvertAll(t => t.gameObject).FindAll(g => g.activeInHierarchy);
+        }
+
+        static string Label(GameObject go)
+        {
+            Text text = FindInChildren<Text>(go.transform);
+            return text == null || text.text == null ? "" : text.text;
+        }
+
+        // The object a person would point at: the last active, interactable Button showing that label, else the last
+        // active object of that name.
+        static GameObject Target(string label)
+        {
+            GameObject byLabel = null, byName = null;
+            foreach (GameObject go in ActiveObjects())
+            {
+                Button b = FindInChildren<Button>(go.transform);
+                if (b != null && b.gameObject == go && b.interactable && b.enabled && Label(go) == label) byLabel = go;
+                if (go.name == label) byName = go;
+            }
+            return byLabel ?? byName;
+        }
+
+        static void Click(string label)
+        {
+            GameObject go = Target(label);
+            Button b = go == null ? null : FindInChildren<Button>(go.transform);
+            if (b != null && b.gameObject == go)
+            {
+                if (b.interactable && b.enabled) Guard(b.onClick.Invoke);
+                else Out.WriteLine("button is disabled: " + label);
+                return;
+            }
+            bool handled = false;
+            foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
+            {
+                if (c is IPointerClickHandler h)
+                {
+                    handled = true;
+                    Guard(() => h.OnPointerClick(new PointerEventData()));
+                }
+            }
+            if (!handled) Out.WriteLine("no such button: " + label.Replace("\n", "\\n"));
+        }
+
+        // Points at the object: the one pointed at before gets pointer exit, this one pointer enter.
+        static void Hover(string label)
+        {
+            GameObject go = Target(label);
+            if (hovered != null && hovered != go)
+            {
+                foreach (Component c in new List<Component>(hovered.components))
+                {
+                    if (c is IPointerExitHandler h) Guard(() => h.OnPointerExit(new PointerEventData()));
+                }
+            }
+            hovered = go;
+            bool handled = false;
+            foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
+            {
+                if (c is IPointerEnterHandler h)
+                {
+                    handled = true;
+                    Guard(() => h.OnPointerEnter(new PointerEventData()));
+                }
+            }
+            if (!handled) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
+        }
+
+        // Types into the last active, interactable input field and submits it (Return is down for the frame).
+        static void TypeText(string text)
+        {
+            InputField field = null;
+            foreach (GameObject go in ActiveObjects())
+            {
+                foreach (Component c in go.components)
+                {
+                    if (c is InputField f && !f.destroyed && f.interactable && f.enabled) field = f;
+                }
+            }
+            if (field == null)
+            {
+                Out.WriteLine("no input field");
+                return;
+            }
+            field.text = text;
+            Guard(() => field.onEndEdit.Invoke(text));
+            keysDown.Add(KeyCode.Return);
+        }
+
+        // What is on screen: the active objects' buttons, input fields and texts, indented by hierarchy.
+        static string ScreenText()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (Transform r in roots.ToArray())
+            {
+                foreach (string line in Lines(r, 0)) sb.AppendLine(line);
+            }
+            return sb.ToString();
+        }
+
+        static List<string> Lines(Transform t, int depth)
+        {
+            List<string> lines = new List<string>();
+            GameObject go = t.gameObject;
+            if (go.destroyed || !go.activeSelf) return lines;
+            string indent = new string(' ', 2 * depth);
+            Button b = null;
+            InputField f = null;
+            Text text = null;
+            foreach (Component c in go.components)
+            {
+                if (c.destroyed) continue;
+                if (c is Button cb) b = cb;
+                if (c is InputField cf) f = cf;
+                if (c is Text ct) text = ct;
+            }
+            if (b != null)
+            {
+                lines.Add(indent + "[Button" + (b.interactable && b.enabled ? "" : ", disabled") + "] " + Escape(Label(go)));
+                return lines;
+            }
+            if (f != null)
+            {
+                lines.Add(indent + "[InputField] " + Escape(f.text));
+                return lines;
+            }
+            if (text != null && !string.IsNullOrEmpty(text.text)) lines.Add(indent + "Text: " + Escape(text.text));
+            foreach (Transform c in t.children.ToArray()) lines.AddRange(Lines(c, depth + 1));
+            if (lines.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + go.name);
+            return lines;
+        }
+
+        static string Escape(string s)
+        {
+            return s == null ? "" : s.Replace("\n", "\\n");
+        }
+    }
+}
