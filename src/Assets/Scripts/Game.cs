@@ -97,9 +97,11 @@ public class Game : MonoBehaviour
         CONFIG[CONFIG_DIR_MATCHES] = Folder(Application.persistentDataPath, "Matches");
         CONFIG[CONFIG_DIR_AUTOSAVE] = Folder(Application.persistentDataPath, "Autosave");
         CONFIG[CONFIG_DIR_LOGS] = Folder(Application.persistentDataPath, "Logs");
-        Directory.CreateDirectory(CONFIG[CONFIG_DIR_MATCHES]);
-        Directory.CreateDirectory(CONFIG[CONFIG_DIR_AUTOSAVE]);
-        Directory.CreateDirectory(CONFIG[CONFIG_DIR_LOGS]);
+        // the player's folders, and the shipped ones, which the editors and saved matches write into too
+        foreach (string dir in CONFIG.Values)
+        {
+            Directory.CreateDirectory(dir);
+        }
 
         BuildPrefabs();
         BuildScene();

@@ -76,11 +76,11 @@ public class SwitchCCAttackModeRule : AbstractPhaseRule {
 				rowIx = int.Parse( rowIx_ );
 				bool found = true;
 				if( actor == ww2t.scenario.attacker ) {
-					if( rowIx >= ccA.attackerGroupsOfAttacker.Count + 1 ) {
+					if( rowIx >= ccA.attackerGroupsOfAttacker.Count ) {
 						found = false;
 					}
 				} else if( actor == ww2t.scenario.defender ) {
-					if( rowIx >= ccA.defenderGroupsOfDefender.Count + 1 ) {
+					if( rowIx >= ccA.defenderGroupsOfDefender.Count ) {
 						found = false;
 					}
 				}
