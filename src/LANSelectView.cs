@@ -40,6 +40,7 @@ public class LANSelectView : AbstractView {
 	}
 
 	public void EnableScenarioLANSelectMenu() {
+		gameObject.SetActive(true);
 		Reset();
 		AddButtons(BUTTONS);
 		// Attacker is the default, so its button is deactivated and the defender's activated.

@@ -7,6 +7,8 @@ public interface NetSync
 
 	void SendCommand(string command);
 
+	void SendDiceRoll(int result);
+
 	void SendScenarioHash();
 
 	void SendStartReadingFromLog();

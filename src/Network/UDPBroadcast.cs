@@ -21,7 +21,10 @@ public class UDPBroadcast
 	/// </summary>
 	public void StartBroadcastingIP() {
         this.sender = new UdpClient(Net.BROADCAST_PORT, AddressFamily.InterNetwork);
-		IPEndPoint ep = new IPEndPoint(IPAddress.Broadcast, Net.BROADCAST_PORT);
+		this.sender.EnableBroadcast = true; // also for a network's own broadcast address, not only IPAddress.Broadcast
+		// the setting WW2T_BROADCAST_ADDRESS points the broadcast at another network (e.g. a test network)
+		string address = Environment.GetEnvironmentVariable("WW2T_BROADCAST_ADDRESS");
+		IPEndPoint ep = new IPEndPoint(string.IsNullOrEmpty(address) ? IPAddress.Broadcast : IPAddress.Parse(address), Net.BROADCAST_PORT);
 		this.sender.Connect(ep);
 	}
 

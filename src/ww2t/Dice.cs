@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The dice of the game. Rolls with UnityEngine.Random, which the match start seeds alike on both players' devices;
-/// rolls that came from a log file or from the other player (logFileRolls) are used first, in their order.
+/// rolls that came from a log file or from the other player (logFileRolls) are used first, in their order; a roll of
+/// its own is sent to the other player, before the command that made it.
 /// Every roll goes to the log file being written, so that reading it replays the same rolls.
 /// </summary>
 public class Dice : AbstractFact
@@ -35,6 +36,11 @@ public class Dice : AbstractFact
             else
             {
                 result[i] = Random.Range(min, max + 1);
+                // the other player does the command with the same roll
+                if (ww2t.game.net.netSync != null)
+                {
+                    ww2t.game.net.netSync.SendDiceRoll(result[i]);
+                }
             }
             ww2t.LogDiceRoll(result[i]);
         }

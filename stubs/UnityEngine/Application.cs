@@ -1,6 +1,7 @@
 // Plain stand-in for Unity's API (no engine, no rendering): Application, its data folders and Quit.
 using System;
 using System.IO;
+using System.Net.NetworkInformation;
 
 namespace UnityEngine
 {
@@ -12,7 +13,18 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        // Not reachable when no network interface but the loopback is up, as on a machine that has lost its network.
+        public static NetworkReachability internetReachability
+        {
+            get
+            {
+                foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+                {
+                    if ((ni.OperationalStatus == OperationalStatus.Up || ni.OperationalStatus == OperationalStatus.Unknown) && ni.NetworkInterfaceType != NetworkInterfaceType.Loopback) return NetworkReachability.ReachableViaLocalAreaNetwork;
+                }
+                return NetworkReachability.NotReachable;
+            }
+        }
 
         // The data the game ships: the StreamingAssets folder beside the running assembly.
         public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }

@@ -32,6 +32,7 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         internal static bool quit;
         static GameObject hovered;
+        static InputField selected;
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static TextWriter Out = Console.Out;
@@ -129,6 +130,7 @@ namespace UnityEngine
             keysUp.Clear();
             quit = false;
             hovered = null;
+            selected = null;
             Time.time = 0f;
             Time.frameCount = 0;
             Random.seed = 0;
@@ -323,23 +325,26 @@ namespace UnityEngine
             return text == null || text.text == null ? "" : text.text;
         }
 
-        // The object a person would point at: the last active, interactable Button showing that label, else the last
-        // active object of that name.
+        // The object a person would point at: the last active, interactable Button showing that label (spaces around
+        // it are not seen: "Select Scenario " is clicked as "Select Scenario"), else the last active object of that name.
         static GameObject Target(string label)
         {
             GameObject byLabel = null, byName = null;
             foreach (GameObject go in ActiveObjects())
             {
                 Button b = FindInChildren<Button>(go.transform);
-                if (b != null && b.gameObject == go && b.interactable && b.enabled && Label(go) == label) byLabel = go;
+                if (b != null && b.gameObject == go && b.interactable && b.enabled && Label(go).Trim() == label) byLabel = go;
                 if (go.name == label) byName = go;
             }
             return byLabel ?? byName;
         }
 
+        // A click on an input field selects it (the next `type` lines go to it); any other click deselects it.
         static void Click(string label)
         {
             GameObject go = Target(label);
+            selected = go == null ? null : (InputField)go.components.Find(c => c is InputField && !c.destroyed);
+            if (selected != null && selected.interactable && selected.enabled) return;
             Button b = go == null ? null : FindInChildren<Button>(go.transform);
             if (b != null && b.gameObject == go)
             {
@@ -383,11 +388,12 @@ namespace UnityEngine
             if (!handled) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
         }
 
-        // Types into the last active, interactable input field and submits it (Return is down for the frame).
+        // Types into the selected input field if it is still active and interactable, else into the last active,
+        // interactable one, and submits it (Return is down for the frame).
         static void TypeText(string text)
         {
-            InputField field = null;
-            foreach (GameObject go in ActiveObjects())
+            InputField field = selected != null && !selected.destroyed && selected.interactable && selected.enabled && selected.gameObject.activeInHierarchy ? selected : null;
+            foreach (GameObject go in field != null ? new List<GameObject>() : ActiveObjects())
             {
                 foreach (Component c in go.components)
                 {

@@ -307,8 +307,9 @@ namespace UnityEngine
                     if (isServer) Engine.Broadcast("OnPlayerDisconnected", other);
                     else
                     {
-                        isClient = false;
+                        // the peer type is still client during the message, as in Unity
                         Engine.Broadcast("OnDisconnectedFromServer", NetworkDisconnection.LostConnection);
+                        isClient = false;
                     }
                 });
             }

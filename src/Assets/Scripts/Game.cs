@@ -240,6 +240,8 @@ public class Game : MonoBehaviour
         lanSelectInput.SetLANSelectView(lanSelectView);
         iM.AddInput(lanSelectInput);
         vM.AddView(lanSelectView);
+        // shown when the LAN host chooses its side (EnableScenarioLANSelectMenu)
+        go.SetActive(false);
     }
 
     // **********************************************************   Prefabs
@@ -584,6 +586,7 @@ public class Game : MonoBehaviour
         Slider rotationSlider = MakePath(inputs, "RotationSlider").AddComponent<Slider>();
         InputField scaleInput = MakePath(inputs, "ScaleInput").AddComponent<InputField>();
         Slider scaleSlider = MakePath(inputs, "ScaleSlider").AddComponent<Slider>();
+        scaleSlider.maxValue = 5f;
         InputField heightInput = MakePath(inputs, "HeightInput").AddComponent<InputField>();
         HexBuilderView view = go.AddComponent<HexBuilderView>();
         view.variantPrefab = locationPrefab;

@@ -257,6 +257,11 @@ public class ScenarioPlayer : AbstractFact
 		}
 	}
 
+	public void Command_WSSession (string actor)
+	{
+		ww2t.webService.Session (() => vM.Display ("EnableWebServiceLoggedInMenu", new object[]{ "" }));
+	}
+
 	public void Command_CreateMatch (string actor, string matchName, string scenarioName, string role)
 	{
 		Match match = new Match (matchName, scenarioName, role);
@@ -282,6 +287,12 @@ public class ScenarioPlayer : AbstractFact
 			multiPlayerChoice = Scenario.MULTIPLAYER_TYPE_LAN;
 			vM.ShowFileExplorer ("Select match", "EnableMatchLoadMenu", Game.CONFIG[Game.CONFIG_DIR_MATCHES]);
 		}
+	}
+
+	// sent by the LAN host once it has chosen its side (LANSelectInput); the match's host role is the side it plays
+	public void Command_StartMultiplayerLAN (string actor, string password, string masterOrClient, string playerType, string filename)
+	{
+		Command_PlayLANClientOrMaster (actor, password, masterOrClient, filename, fromAutosaveChoice ? "true" : "false", "false");
 	}
 
 	public void Command_PlayLANClientOrMaster (string actor, string password, string masterOrClient, string filename, string fromAutosave, string syncScenarioWithMaster_)

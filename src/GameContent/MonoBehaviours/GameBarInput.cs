@@ -84,6 +84,33 @@ public class GameBarInput : InputInterface
             case GameBarView.BUTTON_CREATE_MATCH:
                 vM.ShowCreateMatch("Create new Match");
                 break;
+
+            // *** Web service ***
+            case GameBarView.BUTTON_REGISTER_NEW_USER:
+                ww2t.webService.RegisterNewUser();
+                break;
+            case GameBarView.BUTTON_REMIND_PASSWORD:
+                ww2t.webService.RemindPassword();
+                break;
+            case GameBarView.BUTTON_RESEND_VERIFICATION:
+                ww2t.webService.ResendVerification();
+                break;
+            case GameBarView.BUTTON_LOGOUT:
+                ww2t.webService.Logout();
+                vM.Display("EnableWebServiceLoginMenu", new object[] { "" });
+                break;
+            case GameBarView.BUTTON_CHANGE_PASSWORD:
+                ww2t.webService.ChangePassword();
+                break;
+            case GameBarView.BUTTON_LIST_MY_MATCHES:
+                ww2t.webService.ListMyMatches();
+                break;
+            case GameBarView.BUTTON_LIST_NEW_MATCHES:
+                ww2t.webService.ListNewMatches();
+                break;
+            case GameBarView.BUTTON_LIST_MY_APPLICATIONS:
+                ww2t.webService.ListMyApplications();
+                break;
             case GameBarView.BUTTON_EXIT_NETWORK:
                 ww2t.game.net.StopNetwork();
                 ww2t.Do(ww2t.guiActor, "ExitPlay", null, false, Net.DONT_SEND_OVER_NETWORK, true);

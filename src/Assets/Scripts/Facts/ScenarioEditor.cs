@@ -145,6 +145,7 @@ public class ScenarioEditor: AbstractFact {
 		if (setupArea != null && ww2t.selection.GetPlayerCounters(actor).Count > 0) {
 			foreach (PlayerCounter playerCounter in ww2t.selection.GetPlayerCounters(actor)) {
 				playerCounter.setupCondition.setupAreaID = setupArea.id;
+				playerCounter.setupCondition.setupArea = setupArea;
 				playerCounter.setupCondition.turn = int.Parse(turn);
 				playerCounter.setupCondition.phase = int.Parse(phase);
 			}
@@ -188,6 +189,11 @@ public class ScenarioEditor: AbstractFact {
 
 	public void Command_AddCrew(string actor, string nationality_, string owner_, string clazz_, string variant_, string locationID_) {
 		Command_AddMMC(actor, nationality_, owner_, clazz_, typeof(Crew).ToString(), variant_, locationID_);
+	}
+
+	// the tool bar's Add Unit: a first line squad of the Scenario Attacker in the selected location
+	public void Command_AddUnit(string actor) {
+		Command_AddSquad(actor, ww2t.scenario.scenarioAttacker, Scenario.SCENARIO_ATTACKER, MMC.CLAZZ_FIRST_LINE, "0", ww2t.selection.GetLocation(actor).id.ToString());
 	}
 
 	// *** SMC ***

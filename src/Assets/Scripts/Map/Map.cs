@@ -316,6 +316,14 @@ public class Map : AbstractFact
     public void SetHexagons(Hex[] hexagons_)
     {
         this.hexagons = hexagons_;
+        foreach(Hex h in this.hexagons)
+        {
+            this.hexesByCubeCoord.Add(h.cubeCoord, h);
+        }
+        foreach(Hex h in this.hexagons)
+        {
+            h.ReferenceHexSpines();
+        }
     }
 
     public void Refresh()

@@ -50,6 +50,21 @@ public class CreateMatchInput : MonoBehaviour, InputInterface
                 {
                     vM.Log("Name the match and select its scenario", Game.LOG_TYPE_ERROR);
                 }
+                else if (iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_WAN)
+                {
+                    // the web service keeps the online match; its host waits in the match's room for the other player
+                    vM.CancelCreateMatchDialog();
+                    iM.ww2t.webService.CreateMatch(matchName, inputFieldCreateMatchScenario.text, role);
+                    ScenarioPlayer scenarioPlayer = iM.ww2t.scenarioPlayer;
+                    scenarioPlayer.masterOrClientChoice = ScenarioPlayer.MULTIPLAYER_ROLE_MASTER;
+                    scenarioPlayer.matchFileNameChoice = matchName;
+                    scenarioPlayer.scenarioFileNameChoice = inputFieldCreateMatchScenario.text;
+                    scenarioPlayer.attackerOrDefenderChoice = role;
+                    scenarioPlayer.wanMatchLastSave = string.Empty;
+                    scenarioPlayer.wanMatchLastAutoSave = string.Empty;
+                    iM.ww2t.game.net.ConnectToPhoton(matchName, true);
+                    vM.Display("EnableScenarioPlayerNetworkMenu", null);
+                }
                 else
                 {
                     vM.CancelCreateMatchDialog();

@@ -59,10 +59,12 @@ public class FileExplorerInput : MonoBehaviour, InputInterface {
 		}
 	}
 
-	// a match of the hotseat or, for the LAN host, of the LAN game
+	// a match of the hotseat or, for the LAN host, of the LAN game: the host then chooses its side (LANSelectView)
 	private void LoadMatch(string filename, string fromAutosave) {
 		if (iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_LAN) {
-			Do("PlayLANClientOrMaster", string.Empty, ScenarioPlayer.MULTIPLAYER_ROLE_MASTER, filename, fromAutosave, "false");
+			iM.ww2t.scenarioPlayer.matchFileNameChoice = filename;
+			iM.ww2t.scenarioPlayer.fromAutosaveChoice = fromAutosave == "true";
+			iM.ww2t.game.vM.Display("EnableScenarioLANSelectMenu");
 		} else {
 			Do("StartMultiplayerHotseat", filename, fromAutosave);
 		}

@@ -317,67 +317,69 @@ public class HexBuilderView : AbstractView {
 
 	private void RemoveAndAddTerrainAnew(){
 		vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "RemoveTerrain", null);
+		// the terrain's location is gone with it: the terrain comes anew on the hex's remaining location
+		string locationID = selectedLocation.hex.GetLocation().id.ToString();
 		if(selectedLocation.terrain.Is(typeof(Building))){
 			Building b = (Building)selectedLocation.terrain;
 			if(b.GetVariants().Length <= b.GetVariant()){
 				b.SetVariant(0);
 			}
 			if(b.Is(typeof(RowhouseBuilding))){				
-				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRowhouseBuilding", selectedLocation.id.ToString(), b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
+				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRowhouseBuilding", locationID, b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
 				return;
 			}
 			if(b.Is(typeof(FactoryBuilding))){				
-				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddFactoryBuilding", selectedLocation.id.ToString(), b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
+				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddFactoryBuilding", locationID, b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
 				return;
 			}
 			if(b.Is(typeof(StoneBuilding))){				
-				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddStoneBuilding", selectedLocation.id.ToString(), b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
+				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddStoneBuilding", locationID, b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
 				return;
 			}
 			if(b.Is(typeof(WoodenBuilding))){				
-				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWoodBuilding", selectedLocation.id.ToString(), b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
+				vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWoodBuilding", locationID, b.sizeType.ToString(), b.variantType.ToString(), b.rotation.ToString(), b.scale.ToString());
 				return;
 			}
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Wood))){
 			Wood w = (Wood)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWood", selectedLocation.id.ToString(), w.connectionType.ToString(), w.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWood", locationID, w.connectionType.ToString(), w.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Grain))){
 			Grain g = (Grain)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddGrain", selectedLocation.id.ToString(), g.connectionType.ToString(), g.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddGrain", locationID, g.connectionType.ToString(), g.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Orchard))){
 			Orchard o = (Orchard)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddOrchard", selectedLocation.id.ToString(), o.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddOrchard", locationID, o.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Hedge))){
 			Hedge h = (Hedge)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddHedge", selectedLocation.id.ToString(), h.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddHedge", locationID, h.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Wall))){
 			Wall w = (Wall)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWall", selectedLocation.id.ToString(), w.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddWall", locationID, w.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Bridge))){
 			Bridge b = (Bridge)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddBridge", selectedLocation.id.ToString(), b.type.ToString(), b.junctionType.ToString(), b.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddBridge", locationID, b.type.ToString(), b.junctionType.ToString(), b.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Road))){
 			Road r = (Road)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRoad", selectedLocation.id.ToString(), r.type.ToString(), r.junctionType.ToString(), r.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddRoad", locationID, r.type.ToString(), r.junctionType.ToString(), r.rotation.ToString());
 			return;
 		}
 		if(selectedLocation.terrain.Is(typeof(Gully))){
 			Gully g = (Gully)selectedLocation.terrain;
-			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddGully", selectedLocation.id.ToString(), g.junctionType.ToString(), g.rotation.ToString());
+			vM.game.ww2t.Do(WW2T.ACTOR_ENGINE, "AddGully", locationID, g.junctionType.ToString(), g.rotation.ToString());
 			return;
 		}
 	}

@@ -286,6 +286,7 @@ public class ToolBarView : AbstractView
     {
             BUTTON_ADD_SETUP_AREA,
             BUTTON_REMOVE_SETUP_AREA,
+            BUTTON_ADD_UNIT,
             BUTTON_REMOVE_COUNTER,
             BUTTON_ASSIGN_SW,
             BUTTON_ASSIGN_SETUP_CONDITION,

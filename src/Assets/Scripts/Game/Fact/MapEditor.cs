@@ -379,6 +379,8 @@ public class MapEditor : AbstractFact {
 					l.hex.RemoveLocation(l);
 					ww2t.Remove(l);
 				}
+			} else {
+				attacker.hex.RemoveLocation(attacker);
 			}
 
 			attacker.terrain.Remove(ww2t);

@@ -19,6 +19,7 @@ public class LANSelectInput : MonoBehaviour, InputInterface {
 
   public void Clicked(string item) {
     Command c = null;
+    lanSelectView.gameObject.SetActive(false);
     switch (item) {
       case "OK":
         iM.ww2t.Do(WW2T.ACTOR_ENGINE, "StartMultiplayerLAN", new object[] { string.Empty, iM.ww2t.scenarioPlayer.masterOrClientChoice, lanSelectView.playerTypeSelected, iM.ww2t.scenarioPlayer.matchFileNameChoice }, false, Net.DONT_SEND_OVER_NETWORK, true);

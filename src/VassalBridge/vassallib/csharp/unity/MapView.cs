@@ -619,7 +619,7 @@ public class MapView : AbstractView
 	public void ShowHideCounter(Counter c, bool isShown = true)
 	{
 		//Check is hidden counter
-		if (vM.game.ww2t.scenario.GetCounterByID(c.id) == null)
+		if (vM.game.ww2t.scenario.GetCounterByID(c.id) == null || c.isRemoved)
 		{
 			isShown = false;
 		}
