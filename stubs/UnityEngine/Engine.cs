@@ -327,13 +327,14 @@ namespace UnityEngine
 
         // The object a person would point at: the last active, interactable Button showing that label (spaces around
         // it are not seen: "Select Scenario " is clicked as "Select Scenario"), else the last active object of that name.
-        static GameObject Target(string label)
+        // The pointer enters a disabled button too (its tooltip tells why it is disabled).
+        static GameObject Target(string label, bool disabledToo = false)
         {
             GameObject byLabel = null, byName = null;
             foreach (GameObject go in ActiveObjects())
             {
                 Button b = FindInChildren<Button>(go.transform);
-                if (b != null && b.gameObject == go && b.interactable && b.enabled && Label(go).Trim() == label) byLabel = go;
+                if (b != null && b.gameObject == go && (b.interactable && b.enabled || disabledToo) && Label(go).Trim() == label) byLabel = go;
                 if (go.name == label) byName = go;
             }
             return byLabel ?? byName;
@@ -367,7 +368,7 @@ namespace UnityEngine
         // Points at the object: the one pointed at before gets pointer exit, this one pointer enter.
         static void Hover(string label)
         {
-            GameObject go = Target(label);
+            GameObject go = Target(label, true);
             if (hovered != null && hovered != go)
             {
                 foreach (Component c in new List<Component>(hovered.components))
