@@ -32,6 +32,8 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         internal static bool quit;
         static GameObject hovered;
+        // the pointer is over the object clicked during the frame of the click (EventSystem.IsPointerOverGameObject)
+        internal static bool pointerOverObject;
         static InputField selected;
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
@@ -116,6 +118,7 @@ namespace UnityEngine
             keysUp.Clear();
             keysUp.UnionWith(keysDown);
             keysDown.Clear();
+            pointerOverObject = false;
         }
 
         // Drops every object and all static state (Out stays as it is).
@@ -130,6 +133,7 @@ namespace UnityEngine
             keysUp.Clear();
             quit = false;
             hovered = null;
+            pointerOverObject = false;
             selected = null;
             Time.time = 0f;
             Time.frameCount = 0;
@@ -344,6 +348,7 @@ namespace UnityEngine
         static void Click(string label)
         {
             GameObject go = Target(label);
+            pointerOverObject = go != null;
             selected = go == null ? null : (InputField)go.components.Find(c => c is InputField && !c.destroyed);
             if (selected != null && selected.interactable && selected.enabled) return;
             Button b = go == null ? null : FindInChildren<Button>(go.transform);

@@ -1,5 +1,5 @@
 // Plain stand-in for Unity's API (no engine, no rendering): UnityEngine.EventSystems. Engine's `click` and `hover`
-// lines send the pointer events; there is no pointer otherwise.
+// lines send the pointer events; the pointer is over the clicked object during the frame of the click, else over none.
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -10,7 +10,7 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get { return GameObject.Find("/EventSystem").GetComponent<EventSystem>(); } }
 
-        public bool IsPointerOverGameObject() { return false; }
+        public bool IsPointerOverGameObject() { return Engine.pointerOverObject; }
     }
 
     public class BaseEventData

@@ -3,7 +3,7 @@ public class CloseCombatRule : AbstractPhaseRule {
 	// Close Combat Table: odds of attacking FP to defending FP (column 0: no FP to attack with), and the kill number of each column
 	public static string[] ODDS_NAMES = new string[] { "-", "1:6", "1:4", "1:3", "1:2", "1:1", "3:2", "2:1", "3:1", "4:1", "6:1", "8:1" };
 	public static float[] ODDS_RATIOS = new float[] { 0f, 0f, 1f / 4f, 1f / 3f, 1f / 2f, 1f, 3f / 2f, 2f, 3f, 4f, 6f, 8f };
-	public static int[] KILL_NUMBERS = new int[] { 0, 1, 2, 3, 4, 6, 7, 8, 9, 10, 11, 12 };
+	public static int[] KILL_NUMBERS = new int[] { 0, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12 };
 
 	public CloseCombatAttack ccA;
 

@@ -97,7 +97,7 @@ public class RoutPhase : AbstractPhase {
 			Boolean canRout = false;
 			SetupUnitCanOrMustRout(unit, ref mustRout, ref canRout);
 			if (mustRout || canRout) {
-				ww2t.scenario.QueueEvent(new WW2TMustOrCanRoutEvent(WW2TEvent.BLOCKING, unit.owner, unit, canRout));
+				ww2t.scenario.QueueEvent(new WW2TMustOrCanRoutEvent(WW2TEvent.BLOCKING, unit.owner, unit, mustRout));
 			}
 		}
 	}
