@@ -56,6 +56,20 @@ public class CloseCombatTests
 		return (Unit)ww2t.scenario.GetCounterByID(id);
 	}
 
+	// A unit eliminated is gone from the scenario
+	static bool InPlay(WW2T ww2t, int id)
+	{
+		return U(ww2t, id) != null && U(ww2t, id).IsInPlay();
+	}
+
+	// The last event of the event panel
+	static string LastEvent(Harness h)
+	{
+		string screen = h.Do("screen");
+		screen = screen.Substring(screen.LastIndexOf("Event Detail(Clone)"));
+		return screen.Substring(0, screen.IndexOf("Panel ToolBar"));
+	}
+
 	// Each side assigns its leader to its squad and locks its SMC (German first)
 	static void AssignAndLockSMC(WW2T ww2t)
 	{
@@ -75,7 +89,7 @@ public class CloseCombatTests
 		{
 			if (lines[i].Contains("Input Layout"))
 			{
-				return lines[i - 1].Trim();
+				return lines[i - 1].Trim().Substring("Text: ".Length);
 			}
 		}
 		return null;
@@ -118,7 +132,8 @@ public class CloseCombatTests
 		h.Do("click Commit\\nClose Combat", "key Tab", "click Console Input", "type 0 scenarioDefender DeselectAll true true false",
 			"click Console Input", "type 0 scenarioDefender SelectHex true true false 5 2", "click Attack");
 		ww2t.dice.logFileRolls.AddRange(new int[] { 2, 3, 6, 6 });
-		screen = h.Do("click Commit\\nClose Combat", "screen");
+		h.Do("click Commit\\nClose Combat");
+		screen = LastEvent(h);
 		Assert.Contains("Text: German row 1 3:2 (kill number 7)", screen);
 		Assert.Contains("Text: DR 5 + DRM -1 = 4", screen);
 		Assert.Contains("Text: eliminated", screen);
@@ -126,8 +141,8 @@ public class CloseCombatTests
 		Assert.Contains("Text: DR 12 + DRM -1 = 11", screen);
 		Assert.Contains("Text: Close Combat ended", screen);
 		Assert.DoesNotContain("Exception", screen);
-		Assert.False(U(ww2t, 7).IsInPlay() || U(ww2t, 10).IsInPlay());
-		Assert.True(U(ww2t, 3).IsInPlay() && U(ww2t, 4).IsInPlay() && U(ww2t, 5).IsInPlay());
+		Assert.False(InPlay(ww2t, 7) || InPlay(ww2t, 10));
+		Assert.True(InPlay(ww2t, 3) && InPlay(ww2t, 4) && InPlay(ww2t, 5));
 		Assert.True(ccA.isResolved);
 	}
 
@@ -160,7 +175,7 @@ public class CloseCombatTests
 		// 1:1 kills on 6, 1:2 on 5; the leaders' -1
 		ww2t.dice.logFileRolls.AddRange(new int[] { 3, 4, 2, 4 });
 		Assert.True(ww2t.Do(D, "CloseCombat"));
-		string screen = h.Do("screen");
+		string screen = LastEvent(h);
 		Assert.Contains("Text: German row 1 1:1 (kill number 6)", screen);
 		Assert.Contains("Text: DR 7 + DRM -1 = 6", screen);
 		Assert.Contains("Text: Russian row 1 1:2 (kill number 5)", screen);
@@ -168,9 +183,9 @@ public class CloseCombatTests
 		Assert.Contains("Text: Close Combat ended", screen);
 		foreach (int id in new int[] { 3, 4, 5, 7, 10 })
 		{
-			Assert.False(U(ww2t, id).IsInPlay());
+			Assert.False(InPlay(ww2t, id));
 		}
-		Assert.True(ww2t.scenarioPlayer.GetCurrentPhase().TestCanEndPhase(A));
+		Assert.True(((AbstractPhase)ww2t.scenarioPlayer.GetCurrentPhase()).TestCanEndPhase(A));
 	}
 
 	[Fact]
@@ -202,13 +217,13 @@ public class CloseCombatTests
 		// 4 against 9 is 1:3, kill number 4, ambush -1: the Germans are gone before they attack
 		ww2t.dice.logFileRolls.AddRange(new int[] { 2, 3 });
 		Assert.True(ww2t.Do(D, "CloseCombat"));
-		string screen = h.Do("screen");
+		string screen = LastEvent(h);
 		Assert.Contains("Text: Russian row 1 1:3 (kill number 4)", screen);
 		Assert.Contains("Text: DR 5 + DRM -1 = 4", screen);
 		Assert.DoesNotContain("Text: German row 1", screen);
 		Assert.Contains("Text: Close Combat ended", screen);
-		Assert.False(U(ww2t, 3).IsInPlay() || U(ww2t, 4).IsInPlay() || U(ww2t, 5).IsInPlay());
-		Assert.True(U(ww2t, 7).IsInPlay());
+		Assert.False(InPlay(ww2t, 3) || InPlay(ww2t, 4) || InPlay(ww2t, 5));
+		Assert.True(InPlay(ww2t, 7));
 	}
 
 	[Fact]
@@ -244,8 +259,9 @@ public class CloseCombatTests
 		Assert.Equal(new List<int> { 3, 5 }, ccA.attackerGroupsOfAttacker[1].unitIDs);
 		Assert.True(ww2t.Do(A, "AssignUnitToCCGroup", "1", "10"));
 		Assert.Single(ccA.defenderGroupsOfAttacker);
-		Assert.Equal(new List<int> { 10, 7 }, ccA.defenderGroupsOfAttacker[0].unitIDs);
-		Assert.Equal(2, ccA.attackerGroupsOfDefender[0].units.Count + ccA.attackerGroupsOfDefender[0].units.Count - 3 + 1);
+		Assert.Equal(new List<int> { 7, 10 }, ccA.defenderGroupsOfAttacker[0].unitIDs);
+		// the Russian's rows stay his own
+		Assert.Equal(new List<int> { 3, 4, 5 }, ccA.attackerGroupsOfDefender[0].unitIDs);
 
 		// row 1 has no Russian row to attack; row 0 attacks 4 against 5 (1:2), first, with ambush -1
 		Assert.Equal(new List<int> { 4, 0 }, ccA.attackerCCTColumns);
@@ -253,10 +269,10 @@ public class CloseCombatTests
 		Assert.True(ww2t.Do(A, "CloseCombat"));
 		ww2t.dice.logFileRolls.AddRange(new int[] { 3, 3 });
 		Assert.True(ww2t.Do(D, "CloseCombat"));
-		string screen = h.Do("screen");
+		string screen = LastEvent(h);
 		Assert.Contains("Text: German row 1 1:2 (kill number 5)", screen);
 		Assert.Contains("Text: DR 6 + DRM -1 = 5", screen);
-		Assert.False(U(ww2t, 7).IsInPlay() || U(ww2t, 10).IsInPlay());
+		Assert.False(InPlay(ww2t, 7) || InPlay(ww2t, 10));
 	}
 
 	[Fact]
@@ -272,7 +288,7 @@ public class CloseCombatTests
 		// one more than the kill numbers 7 and 5: no effect, both sides stay locked in Melee
 		ww2t.dice.logFileRolls.AddRange(new int[] { 4, 5, 3, 4 });
 		Assert.True(ww2t.Do(D, "CloseCombat"));
-		Assert.Contains("Text: Melee", h.Do("screen"));
+		Assert.Contains("Text: Melee", LastEvent(h));
 		foreach (int id in new int[] { 3, 4, 5, 7, 10 })
 		{
 			Assert.True(U(ww2t, id).isInMelee);
@@ -319,7 +335,7 @@ public class CloseCombatTests
 		Assert.True(ww2t.Do(A, "SwitchCCAttackMode", "0"));
 		ww2t.dice.logFileRolls.AddRange(new int[] { 4, 5 });
 		Assert.True(ww2t.Do(A, "CloseCombat"));
-		string screen = h.Do("screen");
+		string screen = LastEvent(h);
 		Assert.Contains("Text: German row 1 3:2 (kill number 7)", screen);
 		Assert.DoesNotContain("Text: Russian row 1", screen);
 		Assert.Contains("Text: Close Combat ended", screen);
