@@ -110,6 +110,7 @@ public class LANTests
 	{
 		Environment.SetEnvironmentVariable("WW2T_BROADCAST_ADDRESS", LOOPBACK);
 		Harness client = new Harness();
+		Assert.DoesNotContain("LAN Role Select", client.Do("screen"));
 		using (Host host = new Host())
 		{
 			host.Do("click Play Match", "click Show Console", "type 0 engine CreateMatch false false false m Outpost scenarioAttacker",
@@ -139,7 +140,7 @@ public class LANTests
 			Until(client, host, () => host.Screen().Contains("Setup committed by Russian"));
 			host.Do("click Commit Setup", "click Yes, I'm done");
 			Until(client, host, () => client.Do("screen").Contains("Place Sniper by Russian"));
-			client.Do("click Show Console", "type 0 scenarioDefender SelectCounter true true true 13 false",
+			client.Do("type 0 scenarioDefender SelectCounter true true true 13 false",
 				"type 0 scenarioDefender SelectLocation true true true 18", "click Place Sniper", "click Commit Sniper");
 			Until(client, host, () => host.Screen().Contains("Place Sniper by German"));
 			UnityEngine.Random.seed = 1;

@@ -13,7 +13,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        // Not reachable when no network interface but the loopback is up, as on a machine that has lost its network.
+        // Not reachable when no network interface but the loopback is up (or of unknown state), as on a machine that has
+        // lost its network.
         public static NetworkReachability internetReachability
         {
             get
