@@ -368,10 +368,13 @@ public class Game : MonoBehaviour
         GameObject dialog = MakeDialog("Change Ammo Dialog");
         Transform divider = dialog.transform.Find("Panel/Vert Divider");
         Transform background = MakePath(divider, "PanelVert/Ammo Background").transform;
-        MakePath(background, "Ammo Section/Ammo Dropdown").AddComponent<Dropdown>();
-        MakePath(background, "Target Section/Target Dropdown").AddComponent<Dropdown>();
+        Dropdown ammo = MakePath(background, "Ammo Section/Ammo Dropdown").AddComponent<Dropdown>();
+        Dropdown target = MakePath(background, "Target Section/Target Dropdown").AddComponent<Dropdown>();
         MakePath(divider, "Horiz Divider");
-        dialog.AddComponent<ChangeAmmoDialogView>();
+        ChangeAmmoDialogView view = dialog.AddComponent<ChangeAmmoDialogView>();
+        // the prefab's dropdowns hand the chosen option to the view
+        ammo.onValueChanged.AddListener(value => view.ClickedAmmoDropdown());
+        target.onValueChanged.AddListener(value => view.ClickedTargetDropdown());
         return dialog;
     }
 

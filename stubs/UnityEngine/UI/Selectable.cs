@@ -61,7 +61,7 @@ namespace UnityEngine.UI
         public float value;
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, EventSystems.IPointerClickHandler
     {
         public class OptionData
         {
@@ -70,8 +70,23 @@ namespace UnityEngine.UI
             public OptionData(string text) { this.text = text; }
         }
 
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
         public int value;
         public List<OptionData> options = new List<OptionData>();
+        public DropdownEvent onValueChanged = new DropdownEvent();
+
+        // A click (Engine's `click <object name>`) chooses the next option, as opening the list and picking it would.
+        public void OnPointerClick(EventSystems.PointerEventData eventData)
+        {
+            if (options.Count > 0)
+            {
+                value = (value + 1) % options.Count;
+                onValueChanged.Invoke(value);
+            }
+        }
 
         // The text showing the chosen option: the Text of the child "Label".
         public Text captionText { get { return transform.Find("Label").GetComponent<Text>(); } }

@@ -81,7 +81,7 @@ public class MoraleCheck {
 		bool isBroken = u.isBroken;
 		bool isPinned = u.isPinned;
 		MoraleCheckResult moraleCheckResult = diceRoll == null ? u.MoraleCheck(number + GetLeadershipDRM(u)) : u.MoraleCheck(diceRoll, number + GetLeadershipDRM(u));
-		if (!u.IsInPlay() && moraleCheckResult.resultingUnits == null) {
+		if (!u.IsInPlay() && moraleCheckResult.resultingUnits.Count == 0) {
 			unitsEliminated++;
 		} else if (u.isBroken && !isBroken) { // covers Desp MC outcome
 			unitsBroken++;

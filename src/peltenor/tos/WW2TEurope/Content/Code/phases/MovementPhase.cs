@@ -44,6 +44,7 @@ public class MovementPhase : AbstractPhase {
 	}
 
 	public override void EndPhase() {
+		ww2t.scenario.EndMovesOfAllPreviousMovingStacks();
 		foreach (Counter counter in ww2t.scenario.counters.ToArray()) {
 			if (counter.Is(typeof(ResidualFirepower))) {
 				ResidualFirepower residualFirepower = (ResidualFirepower)counter;
