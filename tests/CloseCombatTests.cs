@@ -13,9 +13,9 @@ public class CloseCombatTests
 		"click Select Scenario", "type M1", "click Create Match", "click Hotseat", "click M1", "click Load",
 		"click Switch Player", "click End Inspection", "key Tab", "click End Inspection", "key Tab",
 		"click Commit Setup", "click Yes, I'm done", "key Tab", "click Commit Setup", "click Yes, I'm done", "key Tab",
-		"click Show Console", "click Console Input", "type 0 scenarioDefender SelectCounter true true false 13 false",
+		"click Show Console", "click Console Input", "type 0 scenarioDefender SelectCounter true true false 17 false",
 		"click Console Input", "type 0 scenarioDefender SelectLocation true true false 12", "click Place Sniper", "click Commit Sniper",
-		"key Tab", "click Console Input", "type 0 scenarioAttacker SelectCounter true true false 12 false",
+		"key Tab", "click Console Input", "type 0 scenarioAttacker SelectCounter true true false 16 false",
 		"click Console Input", "type 0 scenarioAttacker SelectLocation true true false 51", "click Place Sniper", "click Commit Sniper" };
 
 	// Rally and Prep Fire ended; in the Movement phase the Germans go to (4,3), the Russian passes on each move; on to the

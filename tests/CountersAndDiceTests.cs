@@ -18,13 +18,13 @@ public class CountersAndDiceTests
 		string output = h.Do("click Show Console", "type 0 engine AddSquad true false true Russian scenarioDefender E 0 60",
 			"type 0 engine AddLeader true false true German scenarioAttacker 9 -2 11",
 			"type 0 engine AddSquad true false true Russian scenarioDefender 2 0 60", "screen");
-		Squad elite = (Squad)s.GetCounterByID(12);
+		Squad elite = (Squad)s.GetCounterByID(16);
 		Assert.Equal(new object[] { 6f, 2f, 8, 9, true, 12040 }, new object[] { elite.fp, elite.range, elite.morale, elite.brokenMorale, elite.assaultFire, elite.sorting });
-		Leader leader = (Leader)s.GetCounterByID(13);
+		Leader leader = (Leader)s.GetCounterByID(17);
 		Assert.Equal(new object[] { 9, -2, 14364 }, new object[] { leader.morale, leader.leadershipDRM, leader.sorting });
 		Assert.Equal(13010, s.GetCounterByID(6).sorting);
 		Assert.Contains("Command AddSquad failed: The given key '2Squad0' was not present in the dictionary.", output);
-		Assert.Equal(14, s.nextCounterID);
+		Assert.Equal(18, s.nextCounterID);
 
 		// replacement takes the chart's next clazz (German E -> 1, the LMG goes along; Russian C -> ELR5: two half squads),
 		// deployment two half squads, a leader the next morale / DRM

@@ -5,10 +5,11 @@ using Xunit;
 
 // A hotseat match of the shipped scenario Outpost (map Village), started through the Harness as a player does: the
 // setup is committed (the German's own setup lines first), the Russian sniper goes to (1,4), the German one to (6,3).
-// German: squads 2 (E, assault fire, holds LMG 6) and 3 and leader 5 (8/-1) in (1,3) location 11, squad 4 in (2,3) 19.
-// Russian: squad 7 (holds MMG 11) and leader 10 in the stone building (5,2) 90, squad 8 in the wooden building (6,4)
-// 92, squad 9 (C) in (7,3) 59. Wood (3,3) is location 87, open ground (x,y) is x*8+y. The dice are set where they count
-// (Dice.logFileRolls, as a log file's rolls).
+// German: squads 2 (E, assault fire, holds LMG 6) and 3 and leader 5 (8/-1) in (1,3) location 11, squad 4 in (2,3) 19,
+// squad 12 (holds MMG 13) in (2,2) 18. Russian: squad 7 (holds MMG 11) and leader 10 in the stone building (5,2) 90, crew
+// 14 with the 76mm gun 15 (HE, smoke) outside it in 42, squad 8 in the wooden building (6,4) 92, squad 9 (C) in (7,3) 59.
+// Wood (3,3) is location 87, open ground (x,y) is x*8+y. The dice are set where they count (Dice.logFileRolls, as a log
+// file's rolls).
 public class FireMatch
 {
 	public static string G = Scenario.SCENARIO_ATTACKER;
@@ -274,48 +275,44 @@ public class FireTests
 	}
 
 	// the test's copy of the scenario: squad 4's copy as counter id in location, and the counters given
-	static Func<string, string> Copy(int id, int location, int nextCounterID, string counters = "", int squad = 4)
+	static Func<string, string> Copy(int id, int location, int nextCounterID, string counters = "")
 	{
 		return scenario =>
 		{
-			string copy = Regex.Match(scenario, "    <Counter xsi:type=\"Squad\">\\s*<id>" + squad + "</id>.*?</Counter>\n", RegexOptions.Singleline).Value;
+			string copy = Regex.Match(scenario, "    <Counter xsi:type=\"Squad\">\\s*<id>4</id>.*?</Counter>\n", RegexOptions.Singleline).Value;
 			copy = Regex.Replace(copy, "<id>\\d+</id>", "<id>" + id + "</id>");
 			copy = Regex.Replace(copy, "<locationID>\\d+</locationID>", "<locationID>" + location + "</locationID>");
-			return scenario.Replace("<nextCounterID>12</nextCounterID>", "<nextCounterID>" + nextCounterID + "</nextCounterID>")
+			return scenario.Replace("<nextCounterID>16</nextCounterID>", "<nextCounterID>" + nextCounterID + "</nextCounterID>")
 				.Replace("  </counters>", copy + counters + "  </counters>");
 		};
 	}
 
-	// a weapon counter of the copy, possessed by unit 12 in the location
+	// a weapon counter of the copy, possessed by unit 16 in the location
 	static string Weapon(string type, int id, int location, string side, string values)
 	{
 		return "    <Counter xsi:type=\"" + type + "\">\n      <id>" + id + "</id>\n      <locationID>" + location + "</locationID>\n"
 			+ "      <nationality>" + (side == G ? "German" : "Russian") + "</nationality>\n      <owner>" + side + "</owner>\n"
 			+ "      <setupCondition>\n        <turn>0</turn>\n        <phase>0</phase>\n        <setupAreaID>" + (side == G ? 0 : 1) + "</setupAreaID>\n      </setupCondition>\n"
-			+ "      <variant>0</variant>\n      <breakdownNumber>12</breakdownNumber>\n      <isPossessed>true</isPossessed>\n      <isPossessedBy>12</isPossessedBy>\n"
+			+ "      <variant>0</variant>\n      <breakdownNumber>12</breakdownNumber>\n      <isPossessed>true</isPossessed>\n      <isPossessedBy>16</isPossessedBy>\n"
 			+ values + "    </Counter>\n";
 	}
-
-	// a Russian 76mm infantry gun (HE, smoke) with a squad in the stone building
-	static Func<string, string> GUN = Copy(12, 90, 14, Weapon("InfantryHowitzer", 13, 90, R,
-		"      <caliber>76</caliber>\n      <canFireHE>true</canFireHE>\n      <smokeDepletion>7</smokeDepletion>\n      <manhandlingNumber>10</manhandlingNumber>\n"), 8);
 
 	[Fact]
 	public void GunHitsTheMovingStackWithItsToHitThenOnTheIFT()
 	{
-		FireMatch m = new FireMatch(GUN);
+		FireMatch m = new FireMatch();
 		m.EndPhasesTo(Scenario.PHASE_NAME_MOVEMENT);
 		m.Select(G, 87, 4);
 		Assert.True(m.Do(G, "Move"));
-		// range 2: 8 to hit, +2 for the squad manning it, -1 point blank, +1 wood, -1 FFNAM
-		m.Select(R, 87, 13);
-		Assert.Equal("Basic/Modified To Hit #8/8, DRM +1=58% hit chance", m.Tooltip("Defensive\\nFirst Fire"));
+		// the gun 15 of crew 14 in (5,2), range 2: 8 to hit, -1 point blank, +1 wood, -1 FFNAM
+		m.Select(R, 87, 15);
+		Assert.Equal("Basic/Modified To Hit #8/8, DRM -1=83% hit chance", m.Tooltip("Defensive\\nFirst Fire"));
 		m.h.Do("click Defensive\\nFirst Fire");
 		Assert.IsType<WW2TSetCoveredArcEvent>(m.ww2t.scenarioPlayer.GetBlockingEvent());
-		// DR 5 +1 hits; 76mm HE is 12 FP, DR 6: 3MC, passed with 3
+		// DR 5 -1 hits; 76mm HE is 12 FP, DR 6: 3MC, passed with 3
 		m.Rolls(2, 3, 3, 3, 2, 1);
 		string screen = m.Screen("click Commit\\nCovered Arc");
-		foreach (string text in new string[] { "To Hit attempt", "Basic/Modified To Hit # 8/8 Gun #13", "Original DR 5 (2,3)", "DRM +1 =  Final DR 6",
+		foreach (string text in new string[] { "To Hit attempt", "Basic/Modified To Hit # 8/8 Gun #15", "Original DR 5 (2,3)", "DRM -1 =  Final DR 4",
 			"Hit vs", "Unit(s) #4", "FirstFire", "Original DR 6 (3,3)", "MC/3", "12 FP" })
 		{
 			Assert.Contains("Text: " + text, screen);
@@ -325,11 +322,11 @@ public class FireTests
 	[Fact]
 	public void AmmoDialogChangesTheGunToSmokeThatItShootsIntoTheHex()
 	{
-		FireMatch m = new FireMatch(GUN);
+		FireMatch m = new FireMatch();
 		m.EndPhasesTo(Scenario.PHASE_NAME_MOVEMENT);
 		m.Select(G, 87, 4);
 		Assert.True(m.Do(G, "Move"));
-		m.Select(R, 0, 13);
+		m.Select(R, 0, 15);
 		Assert.Equal("Change ammunition and target type of the selected Gun", m.Tooltip("Change Ammo &\\nTarget Type"));
 		string screen = m.Screen("click Change Ammo &\\nTarget Type");
 		Assert.Contains("Ammo Dropdown\n                Text: HE\n", screen);
@@ -338,17 +335,17 @@ public class FireTests
 		Assert.Contains("Ammo Dropdown\n                Text: Smoke\n", screen);
 		Assert.Contains("Target Dropdown\n                Text: Area\n", screen);
 		m.h.Do("click OK");
-		Gun gun = m.Counter<Gun>(13);
+		Gun gun = m.Counter<Gun>(15);
 		Assert.Equal(Gun.AMMO_SMOKE, gun.wouldBeAmmo);
 		Assert.Equal(Gun.TARGET_AREA, gun.wouldBeTargetType);
 		// an area target is the whole hex
-		m.Select(R, 87, 13);
+		m.Select(R, 87, 15);
 		Assert.Equal(Tooltip.TOOLTIP_FIRE_ORDNANCE_AREA_LOCATIONS, m.Tooltip("Defensive\\nFirst Fire"));
 		m.Do(R, "SelectLocationAdd", "27");
-		Assert.Equal("Basic/Modified To Hit #7/9, DRM +2=58% hit chance", m.Tooltip("Defensive\\nFirst Fire"));
+		Assert.Equal("Basic/Modified To Hit #7/9, DRM +0=83% hit chance", m.Tooltip("Defensive\\nFirst Fire"));
 		m.Rolls(2, 3);
 		screen = m.Screen("click Defensive\\nFirst Fire", "click Commit\\nCovered Arc");
-		Assert.Contains("Text: shot into Loc #87 by Gun #13", screen);
+		Assert.Contains("Text: shot into Loc #87 by Gun #15", screen);
 		Assert.Equal(87, m.ww2t.scenario.counters.Find(c => c is SmokeShell).location.id);
 	}
 
@@ -356,13 +353,13 @@ public class FireTests
 	public void DCPlacedInTheMovementPhaseIsResolvedInAdvancingFire()
 	{
 		// a German squad with a DC in (4,3), next to the stone building
-		FireMatch m = new FireMatch(Copy(12, 35, 14, Weapon("DemolitionCharge", 13, 35, G, "      <fp>30</fp>\n      <range>1</range>\n")));
+		FireMatch m = new FireMatch(Copy(16, 35, 18, Weapon("DemolitionCharge", 17, 35, G, "      <fp>30</fp>\n      <range>1</range>\n")));
 		m.EndPhasesTo(Scenario.PHASE_NAME_MOVEMENT);
-		m.Select(G, 90, 12, 13);
+		m.Select(G, 90, 16, 17);
 		Assert.Equal("Place DC for MF 2", m.Tooltip("Place\\nDemolition Charge"));
 		string screen = m.Screen("click Place\\nDemolition Charge");
 		Assert.Contains("Text: Place DC (MF spent)", screen);
-		DemolitionCharge dc = m.Counter<DemolitionCharge>(13);
+		DemolitionCharge dc = m.Counter<DemolitionCharge>(17);
 		Assert.True(dc.isIntendedToPlace);
 		Assert.True(m.Do(R, "Pass"));
 		// the placing squad's move ends with the phase: the DC is operably placed
@@ -370,9 +367,9 @@ public class FireTests
 		Assert.True(dc.isOperablyPlaced);
 		Assert.Equal(90, dc.location.id);
 		m.EndPhasesTo(Scenario.PHASE_NAME_ADVANCING_FIRE);
-		m.Select(G, 0, 12);
+		m.Select(G, 0, 16);
 		Assert.Equal(Tooltip.TOOLTIP_ADV_FIRE_DC_NOT_OPERABLY_PLACED, m.Tooltip("Resolve Placed\\nDemolition Charge"));
-		m.Select(G, 0, 12, 13);
+		m.Select(G, 0, 16, 17);
 		m.Rolls(2, 3);
 		screen = m.Screen("click Resolve Placed\\nDemolition Charge");
 		foreach (string text in new string[] { "Placed DC Detonation", "Original DR 5 (2,3)", "Loc #90 DRM +3", "K/4", "30 FP", "Attacked Units #7 #10 " })
@@ -406,21 +403,21 @@ public class FireTests
 	public void ConcealedFirerIsRevealedByTheEnemyRevealingAUnitOfHisOwn()
 	{
 		// every unit concealed, a German squad in (4,3)
-		FireMatch m = new FireMatch(scenario => Copy(12, 35, 13)(scenario).Replace("<isConcealed>false</isConcealed>", "<isConcealed>true</isConcealed>"));
+		FireMatch m = new FireMatch(scenario => Copy(16, 35, 17)(scenario).Replace("<isConcealed>false</isConcealed>", "<isConcealed>true</isConcealed>"));
 		m.EndPhasesTo(Scenario.PHASE_NAME_PREP_FIRE);
-		m.Select(G, 90, 12);
+		m.Select(G, 90, 16);
 		m.Rolls(5, 3);
 		string screen = m.Screen("click Prep Fire");
 		// the concealed target is attacked by area fire
 		Assert.Contains("Text: --- DRM Debug Loc# 90 TEM +3; --- FPM Debug Loc# 90 PB Fire x2; Area Fire x0.5;", screen);
-		Assert.Contains("Text: To unconceal Enemy Unit # 12 in Loc #35", screen);
+		Assert.Contains("Text: To unconceal Enemy Unit # 16 in Loc #35", screen);
 		Assert.IsType<WW2TRevealUnitEvent>(m.ww2t.scenarioPlayer.GetBlockingEvent());
 		m.Select(R, 0, 7, 9);
 		Assert.Equal(Tooltip.TOOLTIP_REVEAL_UNIT_SELECTION, m.Tooltip("Reveal Unit"));
 		m.Select(R, 0, 9);
 		screen = m.Screen("click Reveal Unit");
 		Assert.Contains("Text: MMC #9 Class C 4-2-6", screen);
-		Assert.False(m.Counter<Unit>(12).IsConcealed());
+		Assert.False(m.Counter<Unit>(16).IsConcealed());
 		Assert.True(m.Counter<Unit>(9).IsConcealed());
 		Assert.Null(m.ww2t.scenarioPlayer.GetBlockingEvent());
 	}

@@ -15,9 +15,9 @@ public class HotseatTests
 	// both sides end their inspection, commit their setup as the scenario places it and place their snipers -> Rally
 	static string[] SETUP = { "click Switch Player", "click End Inspection", "key Tab", "click End Inspection", "key Tab",
 		"click Commit Setup", "click Yes, I'm done", "key Tab", "click Commit Setup", "click Yes, I'm done",
-		"key Tab", "click Show Console", "click Console Input", "type 0 scenarioDefender SelectCounter true true false 13 false",
+		"key Tab", "click Show Console", "click Console Input", "type 0 scenarioDefender SelectCounter true true false 17 false",
 		"click Console Input", "type 0 scenarioDefender SelectLocation true true false 12", "click Place Sniper", "click Commit Sniper",
-		"key Tab", "click Console Input", "type 0 scenarioAttacker SelectCounter true true false 12 false",
+		"key Tab", "click Console Input", "type 0 scenarioAttacker SelectCounter true true false 16 false",
 		"click Console Input", "type 0 scenarioAttacker SelectLocation true true false 51", "click Place Sniper", "click Commit Sniper",
 		"click Hide Console" };
 

@@ -140,11 +140,11 @@ public class LANTests
 			Until(client, host, () => host.Screen().Contains("Setup committed by Russian"));
 			host.Do("click Commit Setup", "click Yes, I'm done");
 			Until(client, host, () => client.Do("screen").Contains("Place Sniper by Russian"));
-			client.Do("type 0 scenarioDefender SelectCounter true true true 13 false",
-				"type 0 scenarioDefender SelectLocation true true true 18", "click Place Sniper", "click Commit Sniper");
+			client.Do("type 0 scenarioDefender SelectCounter true true true 17 false",
+				"type 0 scenarioDefender SelectLocation true true true 12", "click Place Sniper", "click Commit Sniper");
 			Until(client, host, () => host.Screen().Contains("Place Sniper by German"));
 			UnityEngine.Random.seed = 1;
-			host.Do("type 0 scenarioAttacker SelectCounter true true true 12 false", "type 0 scenarioAttacker SelectLocation true true true 43",
+			host.Do("type 0 scenarioAttacker SelectCounter true true true 16 false", "type 0 scenarioAttacker SelectLocation true true true 43",
 				"click Place Sniper", "click Commit Sniper");
 			Until(client, host, () => client.game.ww2t.scenario.phaseName == Scenario.PHASE_NAME_RALLY);
 			string wind = client.Do("screen");

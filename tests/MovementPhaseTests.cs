@@ -6,10 +6,11 @@ using Xunit;
 
 // A hotseat match of the shipped scenario Outpost (map Village), started through the Harness as a player does; the
 // setup is committed as the scenario places it and the phases are ended with WW2T.Do, as the tool bar's End Phase does.
-// German (scenarioAttacker): squads 2 (holds LMG 6) and 3 and leader 5 in hex (1,3) location 11, squad 4 in (2,3) 19.
-// Russian (scenarioDefender): squad 7 (holds MMG 11) and leader 10 in the stone building (5,2) 90, squad 8 in the
-// wooden building (6,4) 92, squad 9 in (7,3) 59. Open ground location of hex (x,y): x*8+y; road (4,y): 79+y; wood (3,2)
-// 86, (3,3) 87. The console log (refused commands log the rule's tooltip) is kept in `log`.
+// German (scenarioAttacker): squads 2 (holds LMG 6) and 3 and leader 5 in hex (1,3) location 11, squad 4 in (2,3) 19,
+// squad 12 (holds MMG 13) in (2,2) 18. Russian (scenarioDefender): squad 7 (holds MMG 11) and leader 10 in the stone
+// building (5,2) 90, crew 14 with the 76mm gun 15 outside it in 42, squad 8 in the wooden building (6,4) 92, squad 9 in
+// (7,3) 59. Open ground location of hex (x,y): x*8+y; road (4,y): 79+y; wood (3,2) 86, (3,3) 87; gully (1,1) 93. The
+// console log (refused commands log the rule's tooltip) is kept in `log`.
 public class OutpostMatch
 {
 	public static string GERMAN = Scenario.SCENARIO_ATTACKER;
@@ -282,28 +283,30 @@ public class MovementPhaseTests
 	}
 
 	[Fact]
-	public void CrestIsDeclaredForADepressionAndTakenWithTheMoveIntoIt()
+	public void CrestIsDeclaredForTheGullyAndTakenWithTheMoveIntoIt()
 	{
 		OutpostMatch m = new OutpostMatch();
 		m.EndPhasesTo(Scenario.PHASE_NAME_MOVEMENT);
-		// the map has no depression: a gully in hex (1,4), as the map editor adds it
-		Hex hex = m.ww2t.map.GetHex(1, 4);
-		int gully = m.ww2t.map.RegisterTerrain(hex, new Gully(m.ww2t.map.GetNextTerrainID(), Gully.JUNCTION_TYPE_I, 60f));
-		m.Select(G, 12, 2, 3, 5);
+		// squad 12 in (2,2) next to the gully (1,1), Loc #93, whose North and South hexsides are the gully's
+		m.Select(G, 10, 12);
 		m.Refused(Tooltip.TOOLTIP_CREST_DEPRESSION, G, "Crest");
-		m.Select(G, gully);
+		m.Select(G, 93);
 		m.Refused(Tooltip.TOOLTIP_CREST_HEX_SIDE_LOC, G, "Crest");
-		m.Do(G, "SelectHexSideAdd", "1", "4", "0");
+		m.Do(G, "SelectHexSideAdd", "1", "1", "0");
+		m.Refused(Tooltip.TOOLTIP_CREST_HEX_SIDE_GULLY, G, "Crest");
+		m.Do(G, "SelectHexSideAdd", "1", "1", "0");
+		m.Do(G, "SelectHexSideAdd", "1", "1", "2");
 		Assert.True(m.Do(G, "Crest"));
-		Assert.True(m.Unit(3).hasDeclaredCrestMove);
+		Assert.True(m.Unit(12).hasDeclaredCrestMove);
 		m.Refused(Tooltip.TOOLTIP_CREST_ALREADY, G, "Crest");
-		m.Do(G, "SelectHexSideAdd", "1", "4", "0");
+		m.Do(G, "SelectHexSideAdd", "1", "1", "2");
 		Assert.True(m.Do(G, "Move"));
-		Assert.Equal(gully, m.Unit(3).location.id);
-		Assert.True(m.Unit(3).hasCrestStatus);
-		// out of the crest position only across the crest hexside or back into the depression
+		Assert.Equal(93, m.Unit(12).location.id);
+		Assert.True(m.Unit(12).hasCrestStatus);
+		// out of the crest position only across its hexsides (SouthEast and the next one not of the gully, NorthEast) or
+		// back into the depression
 		Assert.True(m.Do(R, "Pass"));
-		m.Select(G, 20);
+		m.Select(G, 10);
 		m.Refused(Tooltip.TOOLTIP_CREST_OUT, G, "Move");
 	}
 
@@ -371,36 +374,32 @@ public class MovementPhaseTests
 	}
 
 	[Fact]
-	public void PushGunWithItsCrewInTheTestsScenarioCopy()
+	public void PushTheGunWithItsCrewInTheRussianPlayerTurn()
 	{
-		// a German 75mm infantry gun (QSU), possessed by squad 4 in (2,3)
-		OutpostMatch m = new OutpostMatch(s => s.Replace("<nextCounterID>12</nextCounterID>", "<nextCounterID>13</nextCounterID>").Replace("  </counters>",
-			"    <Counter xsi:type=\"InfantryHowitzer\">\n      <id>12</id>\n      <locationID>19</locationID>\n" +
-			"      <nationality>German</nationality>\n      <owner>scenarioAttacker</owner>\n" +
-			"      <setupCondition>\n        <turn>0</turn>\n        <phase>0</phase>\n        <setupAreaID>0</setupAreaID>\n      </setupCondition>\n" +
-			"      <variant>0</variant>\n      <isPossessed>true</isPossessed>\n      <isPossessedBy>4</isPossessedBy>\n" +
-			"      <caliber>75</caliber>\n      <manhandlingNumber>10</manhandlingNumber>\n      <isQSU>true</isQSU>\n    </Counter>\n  </counters>"));
+		OutpostMatch m = new OutpostMatch();
+		m.EndPhasesTo(Scenario.PHASE_NAME_CLOSE_COMBAT);
 		m.EndPhasesTo(Scenario.PHASE_NAME_MOVEMENT);
-		m.Select(G, 20, 4);
-		m.Refused(Tooltip.TOOLTIP_PUSH_GUN_SELECT, G, "PushGun");
-		m.Do(G, "SelectCounter", "12", "true");
-		Assert.Contains("Text: Push Gun for 2 MF, Chance: 83%", m.Screen("hover Push Gun"));
+		// crew 14 pushes its 76mm gun 15 (QSU) from outside the stone building (5,2), Loc #42, into (5,3)
+		m.Select(R, 43, 14);
+		m.Refused(Tooltip.TOOLTIP_PUSH_GUN_SELECT, R, "PushGun");
+		m.Do(R, "SelectCounter", "15", "true");
+		Assert.Contains("Text: Push Gun for 2 MF, Chance: 72%", m.Screen("key Tab", "hover Push Gun"));
 		m.ww2t.dice.logFileRolls.AddRange(new int[] { 2, 3 });
-		Assert.True(m.Do(G, "PushGun"));
-		Gun gun = (Gun)m.ww2t.GetCounterByID(12);
-		Assert.Equal(20, gun.location.id);
-		Assert.Equal(20, m.Unit(4).location.id);
-		Assert.Equal(2f, m.Unit(4).mfSpent);
+		Assert.True(m.Do(R, "PushGun"));
+		Gun gun = (Gun)m.ww2t.GetCounterByID(15);
+		Assert.Equal(43, gun.location.id);
+		Assert.Equal(43, m.Unit(14).location.id);
+		Assert.Equal(2f, m.Unit(14).mfSpent);
 		// its covered arc is set, then the MF event
 		Assert.IsType<WW2TSetCoveredArcEvent>(m.ww2t.scenarioPlayer.GetBlockingEvent());
-		Assert.True(m.Do(G, "CommitCA"));
+		Assert.True(m.Do(R, "CommitCA"));
 		Assert.IsType<WW2TMFExpenditureInMovementPhaseEvent>(m.ww2t.scenarioPlayer.GetBlockingEvent());
-		Assert.True(m.Do(R, "Pass"));
+		Assert.True(m.Do(G, "Pass"));
 		// the gun goes with its crew only
-		m.Select(G, 20, 3);
-		Assert.True(m.Do(G, "Move") && m.Do(R, "Pass"));
-		m.Select(G, 21, 3, 12);
-		m.Refused(Tooltip.TOOLTIP_PUSH_GUN_OPERATOR, G, "PushGun");
+		m.Select(R, 43, 10);
+		Assert.True(m.Do(R, "Move") && m.Do(G, "Pass"));
+		m.Select(R, 51, 10, 15);
+		m.Refused(Tooltip.TOOLTIP_PUSH_GUN_OPERATOR, R, "PushGun");
 	}
 
 	[Fact]

@@ -16,10 +16,10 @@ public class RallyPhaseTests
 		w.Do(G, "EndInspection");
 		w.Do(R, "CommitSetup");
 		w.Do(G, "CommitSetup");
-		Select(w, R, 12, 13);
+		Select(w, R, 12, 17);
 		w.Do(R, "PlaceSniper");
 		w.Do(R, "CommitSniperPlacement");
-		Select(w, G, 51, 12);
+		Select(w, G, 51, 16);
 		w.Do(G, "PlaceSniper");
 		w.Do(G, "CommitSniperPlacement");
 		Assert.Equal(Scenario.PHASE_NAME_RALLY, w.scenario.phaseName);

@@ -5,7 +5,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 // The scenario editor on the shipped scenario Outpost (see src/Assets/StreamingAssets/Scenarios/Outpost): German squads
-// 2-4, leader 5, LMG 6 (held by 2), setup area 0; Russian squads 7-9, leader 10, MMG 11 (held by 7), setup area 1.
+// 2-4 and 12, leader 5, LMG 6 (held by 2), MMG 13 (held by 12), setup area 0; Russian squads 7-9, leader 10, MMG 11 (held
+// by 7), crew 14 with the gun 15, setup area 1; new counters get 16, 17, ...
 public class ScenarioEditorTests
 {
 	static Harness OpenOutpost()
@@ -31,32 +32,32 @@ public class ScenarioEditorTests
 			string output = h.Do(
 				Type("SelectHex true false true 3 5"), Type("SelectLocationAdd true false true 30"), "click Add Setup Area",
 				Type("SelectHex true false true 8 6"), "click Add Setup Area",
-				Type("DeselectAll true false true"), Type("SelectSetupArea true false true 13"), "click Remove Setup Area",
+				Type("DeselectAll true false true"), Type("SelectSetupArea true false true 17"), "click Remove Setup Area",
 				Type("SelectHex true false true 3 5"), "click Add Unit",
-				Type("SelectCounter true false true 14 false"), Type("SelectSetupArea true false true 12"), "click Assign Setup Cond",
-				Type("SelectCounter true false true 14 false"),
+				Type("SelectCounter true false true 18 false"), Type("SelectSetupArea true false true 16"), "click Assign Setup Cond",
+				Type("SelectCounter true false true 18 false"),
 				Type("SelectCounter true false true 3 false"), "click Remove Counter",
 				Type("SelectCounter true false true 4 false"), Type("SelectCounter true false true 6 true"), "click Assign SW",
 				Type("SelectHex true false true 6 4"), "click Rubble Location\\nWood",
 				"click Save Scenario", Type("CloseScenario true false true"),
 				"click Load Scenario", "click Outpost", "click Load",
-				Type("SelectCounter true false true 14 false"), Type("SelectCounter true false true 3 false"),
+				Type("SelectCounter true false true 18 false"), Type("SelectCounter true false true 3 false"),
 				Type("SelectHex true false true 6 4"), "click Show Properties", "screen");
 
 			Assert.DoesNotMatch("(?m)^Exception", output);
-			Assert.Contains("Assigned Turn, Phase, SetupArea # to PlayerCounters: 0, 0, 12", output);
+			Assert.Contains("Assigned Turn, Phase, SetupArea # to PlayerCounters: 0, 0, 16", output);
 			Assert.Single(Regex.Matches(output, "Command SelectCounter failed"));
 			Assert.Contains("Text: Rubble of WoodenBuilding", output);
 
 			Scenario s = h.game.ww2t.scenario;
-			Assert.Equal(new int[] { 0, 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 12, 14, 15 }, s.counters.Select(c => c.id));
-			Assert.Equal(new List<int> { 29, 30 }, ((SetupArea)s.GetCounterByID(12)).locationIDs);
-			Squad added = (Squad)s.GetCounterByID(14);
-			Assert.Equal(new object[] { "German", Scenario.SCENARIO_ATTACKER, "1", 29, 12 }, new object[] { added.nationality, added.owner, added.clazz, added.locationID, added.setupCondition.setupAreaID });
+			Assert.Equal(new int[] { 0, 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 18, 19 }, s.counters.Select(c => c.id));
+			Assert.Equal(new List<int> { 29, 30 }, ((SetupArea)s.GetCounterByID(16)).locationIDs);
+			Squad added = (Squad)s.GetCounterByID(18);
+			Assert.Equal(new object[] { "German", Scenario.SCENARIO_ATTACKER, "1", 29, 16 }, new object[] { added.nationality, added.owner, added.clazz, added.locationID, added.setupCondition.setupAreaID });
 			Assert.Equal(19, s.GetCounterByID(6).locationID);
 			Assert.Equal(s.GetCounterByID(6), ((Infantry)s.GetCounterByID(4)).supportWeapons.Single());
-			Assert.Equal(92, s.GetCounterByID(15).locationID);
-			Assert.Contains(s.GetCounterByID(14), h.game.ww2t.selection.GetPlayerCounters(WW2T.ACTOR_ENGINE));
+			Assert.Equal(92, s.GetCounterByID(19).locationID);
+			Assert.Contains(s.GetCounterByID(18), h.game.ww2t.selection.GetPlayerCounters(WW2T.ACTOR_ENGINE));
 		}
 		finally
 		{
@@ -76,9 +77,10 @@ public class ScenarioEditorTests
 		// the load wired what the file names: sides, units, weapons held, control, victory condition
 		Scenario s = h.game.ww2t.scenario;
 		Assert.Equal("Russian", s.GetNationalityBySide(Scenario.SCENARIO_DEFENDER));
-		Assert.Equal(new int[] { 2, 3, 4, 5 }, s.GetUnits(Scenario.SCENARIO_ATTACKER).Select(u => u.id));
-		Assert.Equal(new int[] { 7, 8, 9, 10 }, s.GetUnits(Scenario.SCENARIO_DEFENDER).Select(u => u.id));
+		Assert.Equal(new int[] { 2, 3, 4, 5, 12 }, s.GetUnits(Scenario.SCENARIO_ATTACKER).Select(u => u.id));
+		Assert.Equal(new int[] { 7, 8, 9, 10, 14 }, s.GetUnits(Scenario.SCENARIO_DEFENDER).Select(u => u.id));
 		Assert.Equal(11, ((Infantry)s.GetCounterByID(7)).supportWeapons.Single().id);
+		Assert.Equal(15, ((Infantry)s.GetCounterByID(14)).guns.Single().id);
 		Assert.Equal(s.GetCounterByID(1), ((PlayerCounter)s.GetCounterByID(8)).setupCondition.setupArea);
 		Assert.True(h.game.ww2t.map.GetLocationByID(92).IsControlledBy(Scenario.SCENARIO_DEFENDER));
 		Assert.False(s.victoryCondition.Test(h.game.ww2t));

@@ -2,8 +2,10 @@ using System.Linq;
 using Xunit;
 
 // The Setup phase of a hotseat match of the shipped scenario Outpost (see SCENARIO_READY: German squads 2-4, leader 5,
-// LMG 6 held by 2, setup area 0; Russian squads 7-9, leader 10, MMG 11 held by 7, setup area 1; snipers 12 German,
-// 13 Russian; new counters get 14, 15, ...). The Russian sets up first.
+// LMG 6 held by 2, squad 12 with MMG 13 in (2,2), setup area 0; Russian squads 7-9, leader 10, MMG 11 held by 7, crew 14
+// with the 76mm gun 15 in Loc #42 of the stone building's hex, setup area 1; snipers 16 German, 17 Russian; new counters
+// get 18, 19, ...). Map Village: a gully in (1,1) (Loc #93), a wall on the wood (3,2)'s North hexside. The Russian sets
+// up first.
 public class SetupPhaseTests
 {
 	internal static readonly string G = Scenario.SCENARIO_ATTACKER;
@@ -77,17 +79,17 @@ public class SetupPhaseTests
 		h.Do("click Setup Unit", "click Commit Setup", "click Yes, I'm done", "click Switch Player");
 		Assert.Equal(20, Unit(w, 4).locationID);
 
-		Select(w, R, -1, 13);
+		Select(w, R, -1, 17);
 		Assert.Equal("Sniper must be placed before commit", Tooltip(h, "Commit Sniper"));
 		Assert.Equal("Select a valid hex (highlighted in blue) to place Sniper to", Tooltip(h, "Place Sniper"));
 		w.Do(R, "SelectLocation", "12");
 		h.Do("click Place Sniper", "click Commit Sniper", "click Switch Player");
-		Select(w, G, 51, 12);
+		Select(w, G, 51, 16);
 		h.Do("click Place Sniper", "click Commit Sniper");
 
 		Assert.Equal(Scenario.PHASE_NAME_RALLY, w.scenario.phaseName);
-		Assert.Equal(12, w.scenario.GetCounterByID(13).locationID);
-		Assert.Equal(51, w.scenario.GetCounterByID(12).locationID);
+		Assert.Equal(12, w.scenario.GetCounterByID(17).locationID);
+		Assert.Equal(51, w.scenario.GetCounterByID(16).locationID);
 		Assert.Null(w.scenarioPlayer.GetBlockingEvent());
 	}
 
@@ -152,11 +154,11 @@ public class SetupPhaseTests
 		Assert.Equal(new int[] { 92, 92 }, w.scenario.GetUnits(R).Where(u => u is Dummy).Select(u => u.locationID));
 		Assert.Equal("Not enough Concealment Points left", Tooltip(h, "Create\\nDummy Unit"));
 
-		Select(w, R, -1, 14, 8);
+		Select(w, R, -1, 18, 8);
 		Assert.Equal("Select Dummy Unit to remove", Tooltip(h, "Remove\\nDummy Unit"));
-		Select(w, R, -1, 14);
+		Select(w, R, -1, 18);
 		h.Do("click Remove\\nDummy Unit");
-		Assert.Null(w.scenario.GetCounterByID(14));
+		Assert.Null(w.scenario.GetCounterByID(18));
 		Assert.Equal(1, area.GetConcealmentPoints(R));
 	}
 
@@ -192,26 +194,35 @@ public class SetupPhaseTests
 	}
 
 	[Fact]
-	public void WallAdvantageAtTheWallOnly()
+	public void WallAdvantageAtTheWallAndGivenUpOnlyInCover()
 	{
 		Harness h = new Harness();
 		WW2T w = StartSetup(h);
 		Select(w, R, -1, 9);
 		Assert.Equal("Units must be in hex with wall/hedge hex side", Tooltip(h, "Use\\nWall Advantage"));
+		// in the open (7,5) behind its wall the setup takes it, and it is kept there (TEM 0)
 		Select(w, R, 61, 9);
 		h.Do("click Setup Unit");
 		Assert.True(Unit(w, 9).hasWA);
 		Select(w, R, -1, 9);
 		Assert.Equal("Unit has Wall Advantage already", Tooltip(h, "Use\\nWall Advantage"));
 		Assert.Equal("Cannot give up Wall Advantage in location with TEM < 1", Tooltip(h, "Give Up\\nWall Advantage"));
-
-		Unit(w, 9).GiveUpWallAdvantage();
-		Select(w, R, -1, 9);
-		h.Do("click Use\\nWall Advantage");
-		Assert.True(Unit(w, 9).hasWA);
 		Select(w, R, 60, 9);
 		h.Do("click Setup Unit");
 		Assert.False(Unit(w, 9).hasWA);
+
+		// in the wood (3,2), walled on its North hexside, the German claims it and gives it up
+		h.Do("click Commit Setup", "click Yes, I'm done", "click Switch Player");
+		Select(w, G, 86, 4);
+		h.Do("click Setup Unit");
+		Assert.False(Unit(w, 4).hasWA);
+		Select(w, G, -1, 4);
+		Assert.Equal("Unit has no Wall Advantage", Tooltip(h, "Give Up\\nWall Advantage"));
+		h.Do("click Use\\nWall Advantage");
+		Assert.True(Unit(w, 4).hasWA);
+		Select(w, G, -1, 4);
+		h.Do("click Give Up\\nWall Advantage");
+		Assert.False(Unit(w, 4).hasWA);
 	}
 
 	[Fact]
@@ -219,33 +230,55 @@ public class SetupPhaseTests
 	{
 		Harness h = new Harness();
 		WW2T w = StartSetup(h);
-		SupportWeapon mmg = (SupportWeapon)w.scenario.GetCounterByID(11);
 		Select(w, R, -1, 7, 11);
 		Assert.Equal("Russian MGs cannot be disassembled", Tooltip(h, "Disassemble\\nSupport Weapon"));
 		Assert.Equal("Support Weapon is already assembled", Tooltip(h, "Reassemble\\nSupport Weapon"));
 
-		// the shipped scenario has no MMG or HMG of another nationality: the MMG's counter is made German
-		mmg.nationality = "German";
-		Select(w, R, -1, 7, 11);
-		float pp = ((Infantry)Unit(w, 7)).pp;
+		// the German squad 12 with its MMG 13 in (2,2): 4 PP, 2 disassembled
+		h.Do("click Commit Setup", "click Yes, I'm done", "click Switch Player");
+		SupportWeapon mmg = (SupportWeapon)w.scenario.GetCounterByID(13);
+		Select(w, G, -1, 12, 13);
 		h.Do("click Disassemble\\nSupport Weapon");
 		Assert.True(mmg.isDismantled);
+		Assert.Equal(2f, ((Infantry)Unit(w, 12)).pp);
 		Assert.Equal("Support Weapon is already disassembled", Tooltip(h, "Disassemble\\nSupport Weapon"));
 		h.Do("click Reassemble\\nSupport Weapon");
 		Assert.False(mmg.isDismantled);
-		Assert.Equal(pp, ((Infantry)Unit(w, 7)).pp);
+		Assert.Equal(4f, ((Infantry)Unit(w, 12)).pp);
 	}
 
 	[Fact]
-	public void CrestAndGunCoveredArcWantAGullyAndAGun()
+	public void GunsCoveredArcTurnedAndSetupInCrestPositionInTheGully()
 	{
 		Harness h = new Harness();
 		WW2T w = StartSetup(h);
-		Select(w, R, -1, 9);
-		Assert.Equal("Select units IN depression location", Tooltip(h, "Setup in\\nCrest position"));
+		// the Russian 76mm gun 15 of crew 14 outside the stone building (5,2), Loc #42
+		Gun gun = (Gun)w.scenario.GetCounterByID(15);
+		Select(w, R, -1, 14);
 		Assert.Equal("Select a gun to change its Covered Arc", Tooltip(h, "Change Gun\\nCovered Arc"));
-		Assert.False(w.Do(R, "SetupCrest"));
-		Assert.False(w.Do(R, "SetupChangeCA"));
+		Select(w, R, -1, 15);
+		string screen = h.Do("click Change Gun\\nCovered Arc", "screen");
+		Assert.Contains("Text: For Weapon # 15 in Loc #42", screen);
+		Assert.IsType<WW2TSetCoveredArcEvent>(w.scenarioPlayer.GetBlockingEvent());
+		h.Do("click Turn CA ->", "click Commit\\nCovered Arc");
+		Assert.Equal(CADirection.SouthWest, gun.coveredArc.direction);
+		Assert.IsType<WW2TSetupUnitsEvent>(w.scenarioPlayer.GetBlockingEvent());
+
+		// the German sets up squad 12 in the gully (1,1), Loc #93, in crest position on a hexside not of the gully
+		h.Do("click Commit Setup", "click Yes, I'm done", "click Switch Player");
+		Select(w, G, -1, 12);
+		Assert.Equal("Select units IN depression location", Tooltip(h, "Setup in\\nCrest position"));
+		Select(w, G, 93, 12);
+		h.Do("click Setup Unit");
+		Assert.Equal(93, Unit(w, 12).locationID);
+		Select(w, G, 93, 12);
+		w.Do(G, "SelectHexSideAdd", "1", "1", "0");
+		Assert.Equal("Select a hex side that is not part of the depression terrain", Tooltip(h, "Setup in\\nCrest position"));
+		Select(w, G, 93, 12);
+		w.Do(G, "SelectHexSideAdd", "1", "1", "2");
+		h.Do("click Setup in\\nCrest position");
+		Assert.True(Unit(w, 12).hasCrestStatus);
+		Assert.Equal("One or more units has declared Crest move already or is in Crest position", Tooltip(h, "Setup in\\nCrest position"));
 	}
 
 	[Fact]

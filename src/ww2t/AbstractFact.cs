@@ -15,10 +15,6 @@ public abstract class AbstractFact : Fact
     [XmlIgnore]
     public int priority;
 
-    public AbstractFact()
-    {
-    }
-
     // called by WW2T.Add, once ww2t, vM and iM are set
     public virtual void IsInitialized()
     {

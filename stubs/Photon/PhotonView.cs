@@ -1,6 +1,5 @@
 // Plain stand-in for Photon PUN's PhotonView: an RPC goes to the other players of the room, and in this stand-in
 // no other player ever joins, so it reaches nobody.
-using UnityEngine;
 
 public class PhotonView : Photon.MonoBehaviour
 {

@@ -3,12 +3,12 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        UpperLeft, MiddleCenter
     }
 
     public enum FontStyle
     {
-        Normal, Bold, Italic, BoldAndItalic
+        Italic
     }
 
     public class MissingReferenceException : System.Exception

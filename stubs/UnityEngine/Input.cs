@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None, A, D, F, H, J, M, P, S, V, W, X, Y, Z, Space, Tab, Escape, Return, LeftShift
+        A, D, F, H, J, M, P, S, V, W, X, Y, Z, Space, Tab, Escape, Return, LeftShift
     }
 
     public static class Input

@@ -16,7 +16,7 @@ namespace UnityEngine
 {
     public enum RPCMode { Others }
 
-    public enum NetworkConnectionError { NoError, CreateSocketOrThreadException, ConnectionFailed, InvalidPassword }
+    public enum NetworkConnectionError { NoError, CreateSocketOrThreadException }
 
     public enum NetworkDisconnection { LostConnection, Disconnected }
 

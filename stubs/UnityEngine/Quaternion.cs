@@ -18,23 +18,6 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                double ex = Math.Asin(Math.Clamp(2.0 * (w * x - y * z), -1.0, 1.0));
-                double ey = Math.Atan2(2.0 * (w * y + x * z), 1.0 - 2.0 * (x * x + y * y));
-                double ez = Math.Atan2(2.0 * (w * z + x * y), 1.0 - 2.0 * (x * x + z * z));
-                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-            }
-        }
-
-        static float Degrees(double r)
-        {
-            float d = (float)(r * 180.0 / Math.PI) % 360f;
-            return d < 0 ? d + 360f : d;
-        }
-
         internal static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             double half = angle * Math.PI / 360.0, len = Math.Sqrt(axis.x * axis.x + axis.y * axis.y + axis.z * axis.z);

@@ -2,9 +2,6 @@
 // out of the LOS of (or more than 16 hexes from) every Good Order enemy ground unit. Loss is ConcealmentCheck's part.
 public class ConcealmentLossGain : AbstractFact {
 
-	public ConcealmentLossGain() {
-	}
-
 	public bool GainsConcealment(Unit u) {
 		if (u.Is(typeof(Dummy)) || !u.IsOnboard() || !u.IsInGoodOrder() || u.isInMelee) {
 			return false;

@@ -7,10 +7,6 @@ public class GameBarInput : InputInterface
     private GameObject newMapDialog;
     static bool DONT_LOG = false;
 
-    public GameBarInput()
-    {
-    }
-
     public void SetInputManager(InputManager iM_)
     {
         iM = iM_;

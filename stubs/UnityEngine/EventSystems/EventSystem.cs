@@ -21,7 +21,7 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton
         {
-            Left, Right, Middle
+            Left, Right
         }
 
         public InputButton button;
@@ -51,21 +51,17 @@ namespace UnityEngine.EventSystems
 
     public interface IBeginDragHandler : IEventSystemHandler
     {
-        void OnBeginDrag(PointerEventData eventData);
     }
 
     public interface IDragHandler : IEventSystemHandler
     {
-        void OnDrag(PointerEventData eventData);
     }
 
     public interface IEndDragHandler : IEventSystemHandler
     {
-        void OnEndDrag(PointerEventData eventData);
     }
 
     public interface IDropHandler : IEventSystemHandler
     {
-        void OnDrop(PointerEventData eventData);
     }
 }

@@ -51,8 +51,7 @@ public class CommitSniperPlacementRule : AbstractPhaseRule {
    ww2tEvent.Free();
 
    string otherSide = ww2t.scenario.GetOtherSide(actor);
-   int san = otherSide == ww2t.scenario.attacker ? ww2t.scenario.sanAttacker : ww2t.scenario.sanDefender;
-   if (san >= 2 && !ww2t.scenario.GetSniper(otherSide).isPlaced) {
+   if (CommitSetupRule.HasSniperToPlace(ww2t, otherSide)) {
     ww2t.scenario.actor = otherSide;
     ww2t.scenario.QueueEvent(new WW2TSetupSniperEvent(WW2TEvent.BLOCKING, otherSide));
     ww2t.scenarioPlayer.GetCurrentPhase().Refresh();

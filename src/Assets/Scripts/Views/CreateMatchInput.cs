@@ -8,7 +8,6 @@ public class CreateMatchInput : MonoBehaviour, InputInterface
     public InputField inputFieldCreateMatchScenario;
     public Button buttonCreateMatchRole;
     private InputManager iM;
-    private CreateMatchView createMatchView;
     private string role;
 
     void Awake()
@@ -23,7 +22,6 @@ public class CreateMatchInput : MonoBehaviour, InputInterface
 
     public void SetCreateMatchView(CreateMatchView createMatchView_)
     {
-        createMatchView = createMatchView_;
     }
 
     public void ResetCreateMatchInput()

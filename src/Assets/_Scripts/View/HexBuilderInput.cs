@@ -1,12 +1,9 @@
 using UnityEngine;
 
 public class HexBuilderInput : MonoBehaviour, InputInterface {
-	private InputManager iM;
 	private HexBuilderView hexBuilderView;
 
-	public void SetInputManager(InputManager iM_) {
-		iM = iM_;
-	}
+	public void SetInputManager(InputManager iM_) { }
 
 	public void SetInspectorView(HexBuilderView hexBuilderView_) {
 		hexBuilderView = hexBuilderView_;

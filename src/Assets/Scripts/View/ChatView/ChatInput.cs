@@ -5,7 +5,6 @@ using UnityEngine.UI;
 public class ChatInput : MonoBehaviour, InputInterface
 {
     private InputManager iM;
-    private ChatView chatView;
     private InputField inputField;
 
     void Awake()
@@ -20,7 +19,6 @@ public class ChatInput : MonoBehaviour, InputInterface
 
     public void SetChatView(ChatView chatView_)
     {
-        chatView = chatView_;
     }
 
     void Update()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.LuisPedroFonseca.ProCamera2D;
 
 public class MapToolBarInput : MonoBehaviour, InputInterface {
   private InputManager iM;

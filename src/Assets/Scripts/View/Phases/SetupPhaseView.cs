@@ -5,19 +5,14 @@ using UnityEngine.UI;
 /// Shown during the Setup Phase: concealment, HIP and trench points left per side
 /// </summary>
 public class SetupPhaseView : MonoBehaviour, View {
-  private ViewManager vM;
-  private SetupPhaseInput setupPhaseInput;
   private Text pointsText;
 
   public void Initialize(ViewManager vM_) {
-    vM = vM_;
     pointsText = transform.Find("Panel/Text").GetComponent<Text>();
     gameObject.SetActive(false);
   }
 
   public void SetInput(SetupPhaseInput setupPhaseInput_, ViewManager vM_) {
-    setupPhaseInput = setupPhaseInput_;
-    vM = vM_;
   }
 
   public void ShowSetupPhaseView() {

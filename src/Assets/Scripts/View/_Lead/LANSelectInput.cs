@@ -1,5 +1,4 @@
 using UnityEngine;
-using Com.LuisPedroFonseca.ProCamera2D;
 
 public class LANSelectInput : MonoBehaviour, InputInterface {
   private InputManager iM;

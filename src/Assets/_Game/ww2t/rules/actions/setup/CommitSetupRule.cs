@@ -74,8 +74,8 @@ public class CommitSetupRule : AbstractPhaseRule
 					}
 				}
 
-				string sniperSide = HasSniperToPlace(ww2t.scenario.setupFirst) ? ww2t.scenario.setupFirst : ww2t.scenario.GetOtherSide(ww2t.scenario.setupFirst);
-				if (HasSniperToPlace(sniperSide))
+				string sniperSide = HasSniperToPlace(ww2t, ww2t.scenario.setupFirst) ? ww2t.scenario.setupFirst : ww2t.scenario.GetOtherSide(ww2t.scenario.setupFirst);
+				if (HasSniperToPlace(ww2t, sniperSide))
 				{
 					ww2t.scenario.actor = sniperSide;
 					ww2t.scenario.QueueEvent(new WW2TSetupSniperEvent(WW2TEvent.BLOCKING, sniperSide));
@@ -95,7 +95,7 @@ public class CommitSetupRule : AbstractPhaseRule
 	}
 
 	// a sniper counter exists (see SetupPhase) and has not been placed yet
-	private bool HasSniperToPlace(string side)
+	public static bool HasSniperToPlace(WW2T ww2t, string side)
 	{
 		int san = side == ww2t.scenario.attacker ? ww2t.scenario.sanAttacker : ww2t.scenario.sanDefender;
 		return san >= 2 && !ww2t.scenario.GetSniper(side).isPlaced;

@@ -50,9 +50,8 @@ public class LineOfSight
 
     // target bypassing, aimed at the vertex it bypasses
     public LineOfSight(WW2T ww2t_, Location from_, Location to_, VertexDirection hexVertexAimedAt, List<int> bypassedHexSides, Unit unit_, bool containsUnitsInCrestPosition_)
+        : this(ww2t_, from_, to_, hexVertexAimedAt, unit_, containsUnitsInCrestPosition_)
     {
-        Initialize(ww2t_, from_, to_, unit_, containsUnitsInCrestPosition_, true, false);
-        Determine(to.hex.GetWorldPositionOfVertex(hexVertexAimedAt), false);
     }
 
     // target bypassing: traced to the middle of the bypassed hexside nearest to the firer
@@ -163,13 +162,7 @@ public class LineOfSight
         {
             rr = -rq - rs;
         }
-        KeyPair xy = HexCubeCoord.GetXYCoords(new HexCubeCoord((int)rq, (int)(-rq - rr), (int)rr));
-        Hex h = null;
-        if (xy.x >= 0 && xy.x < ww2t.map.dimX && xy.y >= 0 && xy.y < ww2t.map.dimY)
-        {
-            h = ww2t.map.GetHex(xy.x, xy.y);
-        }
-        return h;
+        return ww2t.map.GetHexByCubeCoord((int)rq, (int)(-rq - rr), (int)rr);
     }
 
     // fills the results for the hexes crossed, returns the hindrance DRM or int.MaxValue when blocked
