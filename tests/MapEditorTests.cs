@@ -88,4 +88,39 @@ public class MapEditorTests
 		Assert.Contains(Tooltip.TOOLTIP_MAP_EDITOR_STAIRWELL_NONE, output);
 		Assert.Contains("hasLOS True hindrance 0", output);
 	}
+
+	[Fact]
+	public void OtherTerrainsScaleAndStairwellRemovalComeBackAfterSaveAndLoad()
+	{
+		Harness h = new Harness();
+		WW2T ww2t = h.game.ww2t;
+		string name = "test-map-" + System.Guid.NewGuid().ToString("N");
+		string output = h.Do("click Edit Map", "click New Map", "click Width Input", "type 8", "click Height Input", "type 6", "click Create", "click Show Console",
+			"click Console Input", Select(1, 1), "click Add Bridge",
+			"click Console Input", Select(2, 1), "click Add Gully",
+			"click Console Input", Select(3, 1), "click Add Orchard",
+			"click Console Input", Select(4, 1), "click Console Input", "type 0 engine SelectHexSide true false false 4 1 3", "click Add Hedge",
+			"click Console Input", Select(6, 3), "click Add Rowhouse Building",
+			"click Console Input", Select(2, 4), "click Add Factory Building",
+			"click Console Input", Select(7, 1), "click Add Wood Building", "click ScaleInput", "type 2", "click Add Building Story");
+		Map map = ww2t.map;
+		Location ground = map.GetHex(7, 1).GetLocationByTypeAndLevel(Location.TYPE_CENTER, 0);
+		output += h.Do("click Console Input", "type 0 engine SelectLocationAdd true false false " + ground.id, "click Add Stairwell");
+		Assert.True(ground.HasStairwellUp());
+		output += h.Do("click Remove Stairwell");
+
+		Assert.True(map.GetHex(1, 1).GetTerrain().Is(typeof(Bridge)));
+		Assert.Contains(map.GetHex(2, 1).locations, l => l.terrain.Is(typeof(Gully)));
+		Assert.True(map.GetHex(4, 1).GetHexSideByDirection((Direction)3).terrain.Is(typeof(Hedge)));
+		Assert.True(map.GetHex(6, 3).GetTerrain().Is(typeof(RowhouseBuilding)));
+		Assert.True(map.GetHex(2, 4).GetTerrain().Is(typeof(FactoryBuilding)));
+		Assert.Equal(2f, ground.terrain.scale);
+		Assert.False(ground.HasStairwellUp());
+		string built = Signature(map);
+
+		output += h.Do("click Save Map As", "click File Inspector Input", "type " + name, "click Save Map As", "click Close Map", "click Load Map", "click " + name, "click Load");
+		File.Delete(Path.Combine(Game.CONFIG[Game.CONFIG_DIR_MAPS], name));
+		Assert.Equal(built, Signature(ww2t.map));
+		Assert.DoesNotContain("failed", output);
+	}
 }
