@@ -83,6 +83,7 @@ public class UDPBroadcast
 	private void ReceiveData(IAsyncResult result) {
         IPEndPoint receivedIPEndPoint = new IPEndPoint(IPAddress.Any, Net.BROADCAST_PORT);
         byte[] receivedBytes;
+        try {
         if (this.receiver != null) {
     		receivedBytes = receiver.EndReceive(result, ref receivedIPEndPoint);
         }
@@ -90,6 +91,10 @@ public class UDPBroadcast
             return;
         }
 		this.receiver.BeginReceive(new AsyncCallback(ReceiveData), null); // request the next datagram
+        }
+        catch (System.Exception) { // the receiver was closed (StopUDPClient) while it waited for a datagram
+            return;
+        }
 
         this.ipReceived = Encoding.ASCII.GetString(receivedBytes); // IP from the master
 	}
