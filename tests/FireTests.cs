@@ -23,21 +23,7 @@ public class FireMatch
 	{
 		h = new Harness();
 		ww2t = h.game.ww2t;
-		h.Do("click Play Match", "click Hotseat", "click Create", "click Select Scenario", "click Outpost",
-			"click Select Scenario", "type M1", "click Create Match", "click Hotseat", "click M1");
-		string scenario = File.ReadAllText(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS] + "Outpost");
-		if (copy == null)
-		{
-			h.Do("click Load");
-		}
-		else
-		{
-			scenario = copy(scenario);
-			File.WriteAllText(Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE] + "M1_Outpost_copy", scenario);
-			string match = File.ReadAllText(Game.CONFIG[Game.CONFIG_DIR_MATCHES] + "M1");
-			File.WriteAllText(Game.CONFIG[Game.CONFIG_DIR_MATCHES] + "M1", match.Replace("<lastAutosave />", "<lastAutosave>M1_Outpost_copy</lastAutosave>"));
-			h.Do("click Load from Autosave");
-		}
+		string scenario = h.StartOutpostMatch(copy);
 		int sniper = int.Parse(Regex.Match(scenario, "<nextCounterID>(\\d+)</nextCounterID>").Groups[1].Value);
 		h.Do("click Switch Player", "click End Inspection", "key Tab", "click End Inspection", "key Tab",
 			"click Commit Setup", "click Yes, I'm done", "key Tab", "click Show Console");

@@ -49,21 +49,7 @@ public class OutpostMatch
 	{
 		h = new Harness();
 		ww2t = h.game.ww2t;
-		h.Do("click Play Match", "click Hotseat", "click Create", "click Select Scenario", "click Outpost",
-			"click Select Scenario", "type M1", "click Create Match", "click Hotseat", "click M1");
-		string scenario = File.ReadAllText(Game.CONFIG[Game.CONFIG_DIR_SCENARIOS] + "Outpost");
-		if (copy == null)
-		{
-			h.Do("click Load");
-		}
-		else
-		{
-			scenario = copy(scenario);
-			File.WriteAllText(Game.CONFIG[Game.CONFIG_DIR_AUTOSAVE] + "M1_Outpost_test", scenario);
-			string match = File.ReadAllText(Game.CONFIG[Game.CONFIG_DIR_MATCHES] + "M1");
-			File.WriteAllText(Game.CONFIG[Game.CONFIG_DIR_MATCHES] + "M1", match.Replace("<lastAutosave />", "<lastAutosave>M1_Outpost_test</lastAutosave>"));
-			h.Do("click Load from Autosave");
-		}
+		string scenario = h.StartOutpostMatch(copy);
 		int firstSniperID = int.Parse(Regex.Match(scenario, "<nextCounterID>(\\d+)</nextCounterID>").Groups[1].Value);
 		h.game.vM.AddView(new LogLines(log));
 		// setup as placed, the snipers (German first, then Russian) in hex (5,3)

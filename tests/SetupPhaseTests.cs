@@ -14,8 +14,7 @@ public class SetupPhaseTests
 	// From the main menu into the Setup phase of a new hotseat match, the German at the screen.
 	internal static WW2T StartMatch(Harness h)
 	{
-		h.Do("click Play Match", "click Hotseat", "click Create", "click Select Scenario", "click Outpost",
-			"click Select Scenario", "type M1", "click Create Match", "click Hotseat", "click M1", "click Load");
+		h.StartOutpostMatch();
 		return h.game.ww2t;
 	}
 
