@@ -1405,7 +1405,7 @@ public class Scenario: AbstractFact {
       eventQueue = new List<WW2TEvent>();
     }
 
-    eventQueue.Insert(eventQueue.IndexOf(afterEvent), e);
+    eventQueue.Insert(eventQueue.IndexOf(afterEvent) + 1, e);
 
     ww2t.Add(e);
   }

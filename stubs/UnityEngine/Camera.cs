@@ -14,6 +14,13 @@ namespace UnityEngine
             return new Vector3(p.x + (position.x / Screen.width * 2f - 1f) * w, p.y + (position.y / Screen.height * 2f - 1f) * h, p.z + position.z);
         }
 
+        // Where a point of the world is on the screen (Engine points at map objects through it).
+        internal Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            Vector3 v = WorldToViewportPoint(position);
+            return new Vector3(v.x * Screen.width, v.y * Screen.height, 0f);
+        }
+
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 p = transform.position;

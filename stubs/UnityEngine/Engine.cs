@@ -1,8 +1,13 @@
 // Plain stand-in for Unity's API (no engine, no rendering): the frame loop and the input, as a person at the screen
 // would give it, one line at a time. The host's entry; nothing in the game calls it.
-// Input lines: click <label>, hover <label> (`\n` in a label for a line break), key <KeyCode>, type <text>,
-// wait <frames>, screen. `screen` prints the active objects that show something, indented two spaces a level:
-// "[Button] label", "[Button, disabled] label", "[InputField] text", "Text: text", or the name of an object above them.
+// Input lines: click <label>, shift-click <label> (LeftShift held), hover <label> (`\n` in a label for a line break),
+// drag <from> to <to>, slide <slider> <value>, key <KeyCode>, type <text>, wait <frames>, screen. A label that several
+// active objects share is told apart by its place among them: "<label> #2". A map object (a 2D collider or sprite
+// outside the UI layer) is pointed at through the camera that shows it: the pointer stays there and a click presses the
+// left mouse button for the frame. `screen` prints the active objects that show something, indented two spaces a level:
+// "[Button] label", "[Button, disabled] label", "[InputField] text", "[Slider] name value", "Text: text", an object that
+// takes pointer events and shows no label by its name ("[Click, Drag, Drop] name #2 (what it holds)"), or the name of an
+// object above them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,6 +37,11 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
         internal static bool quit;
         static GameObject hovered;
+        // the pointer on the screen; while it is over the UI (which has no place on the screen here) it is off the screen
+        static readonly Vector3 offScreen = new Vector3(-1f, -1f, 0f);
+        internal static Vector3 mousePosition = offScreen;
+        // the mouse buttons pressed in this frame (a click presses and releases within one frame)
+        internal static readonly HashSet<int> buttonsDown = new HashSet<int>();
         // the pointer is over the object clicked during the frame of the click (EventSystem.IsPointerOverGameObject)
         internal static bool pointerOverObject;
         static InputField selected;
@@ -57,6 +67,20 @@ namespace UnityEngine
             {
                 case "": break;
                 case "click": Click(arg.Replace("\\n", "\n")); break;
+                case "shift-click":
+                    keysDown.Add(KeyCode.LeftShift);
+                    Click(arg.Replace("\\n", "\n"));
+                    break;
+                case "drag":
+                    string[] ends = arg.Replace("\\n", "\n").Split(new[] { " to " }, 2, StringSplitOptions.None);
+                    if (ends.Length == 2) Drag(ends[0].Trim(), ends[1].Trim());
+                    else Out.WriteLine("drag <from> to <to>: " + arg);
+                    break;
+                case "slide":
+                    int space = arg.LastIndexOf(' ');
+                    if (space < 0 || !float.TryParse(arg.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float value)) Out.WriteLine("slide <slider> <value>: " + arg);
+                    else Slide(arg.Substring(0, space).Trim(), value);
+                    break;
                 case "hover": Hover(arg.Replace("\\n", "\n")); break;
                 case "key":
                     if (Enum.TryParse(arg, out KeyCode key)) keysDown.Add(key);
@@ -118,6 +142,7 @@ namespace UnityEngine
             keysUp.Clear();
             keysUp.UnionWith(keysDown);
             keysDown.Clear();
+            buttonsDown.Clear();
             pointerOverObject = false;
         }
 
@@ -133,6 +158,8 @@ namespace UnityEngine
             keysUp.Clear();
             quit = false;
             hovered = null;
+            mousePosition = offScreen;
+            buttonsDown.Clear();
             pointerOverObject = false;
             selected = null;
             Time.time = 0f;
@@ -341,13 +368,76 @@ namespace UnityEngine
                 if (b != null && b.gameObject == go && (b.interactable && b.enabled || disabledToo) && Label(go).Trim() == label) byLabel = go;
                 if (go.name == label) byName = go;
             }
-            return byLabel ?? byName;
+            if (byLabel != null || byName != null) return byLabel ?? byName;
+            int hash = label.LastIndexOf(" #");
+            if (hash < 0 || !int.TryParse(label.Substring(hash + 2), out int place)) return null;
+            List<GameObject> named = Named(label.Substring(0, hash));
+            return place >= 1 && place <= named.Count ? named[place - 1] : null;
+        }
+
+        // The active objects whose button shows that label or that have that name, in the order of the hierarchy.
+        static List<GameObject> Named(string label)
+        {
+            return ActiveObjects().FindAll(go => go.name == label || go.components.Exists(c => c is Button) && Label(go).Trim() == label);
+        }
+
+        // The name to point at an object by: its name, and its place among the objects of that label where several share it.
+        static string Place(GameObject go)
+        {
+            List<GameObject> named = Named(go.name);
+            return go.name + (named.Count > 1 ? " #" + (named.IndexOf(go) + 1) : "");
+        }
+
+        // The components of the object that handle an event of type T.
+        static List<T> Handlers<T>(GameObject go)
+        {
+            List<T> handlers = new List<T>();
+            foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
+            {
+                if (c is T h && !c.destroyed) handlers.Add(h);
+            }
+            return handlers;
+        }
+
+        // A map object (a 2D collider or sprite outside the UI layer, 5): the pointer goes to a point of it that no
+        // collider nearer the camera covers, on the screen through the camera that shows its layer. False for UI objects.
+        static bool PointAt(GameObject go)
+        {
+            Collider2D collider = (Collider2D)go.components.Find(c => c is Collider2D && !c.destroyed);
+            if (go.layer == 5 || collider == null && !go.components.Exists(c => c is SpriteRenderer)) return false;
+            Camera camera = null;
+            foreach (GameObject o in ActiveObjects())
+            {
+                foreach (Component c in o.components)
+                {
+                    if (c is Camera cam && cam.enabled && (cam.cullingMask & (1 << go.layer)) != 0) camera = cam;
+                }
+            }
+            Vector3 point = go.transform.position;
+            List<Vector2> points = collider == null ? new List<Vector2>() : collider.Points();
+            Vector2 free = points.Find(p => !AllTransforms().Exists(t => t.position.z < go.transform.position.z && t.gameObject.layer != 5 && t.gameObject.activeInHierarchy
+                && t.gameObject.components.Exists(c => c is Collider2D col && col.enabled && !col.destroyed && col.Contains(p))));
+            if (points.Contains(free)) point = free;
+            mousePosition = camera == null ? offScreen : camera.WorldToScreenPoint(point);
+            if (mousePosition.x < 0 || mousePosition.y < 0 || mousePosition.x > Screen.width || mousePosition.y > Screen.height)
+            {
+                Out.WriteLine("not on screen: " + go.name);
+                mousePosition = offScreen;
+            }
+            pointerOverObject = false;
+            return true;
         }
 
         // A click on an input field selects it (the next `type` lines go to it); any other click deselects it.
         static void Click(string label)
         {
             GameObject go = Target(label);
+            if (go != null && PointAt(go))
+            {
+                buttonsDown.Add(0);
+                return;
+            }
+            mousePosition = offScreen;
             pointerOverObject = go != null;
             selected = go == null ? null : (InputField)go.components.Find(c => c is InputField && !c.destroyed);
             if (selected != null && selected.interactable && selected.enabled) return;
@@ -374,6 +464,8 @@ namespace UnityEngine
         static void Hover(string label)
         {
             GameObject go = Target(label, true);
+            bool onMap = go != null && PointAt(go);
+            if (!onMap) mousePosition = offScreen;
             if (hovered != null && hovered != go)
             {
                 foreach (Component c in new List<Component>(hovered.components))
@@ -382,6 +474,7 @@ namespace UnityEngine
                 }
             }
             hovered = go;
+            if (onMap) return;
             bool handled = false;
             foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
             {
@@ -392,6 +485,43 @@ namespace UnityEngine
                 }
             }
             if (!handled) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
+        }
+
+        // Drags one object onto another: begin drag and drag on the first, drop on the second (or the nearest object above
+        // it that takes a drop) with the first as the dragged one, end drag on the first.
+        static void Drag(string from, string to)
+        {
+            GameObject source = Target(from), target = Target(to);
+            if (source == null || target == null)
+            {
+                Out.WriteLine("no such object: " + (source == null ? from : to).Replace("\n", "\\n"));
+                return;
+            }
+            mousePosition = offScreen;
+            pointerOverObject = true;
+            PointerEventData data = new PointerEventData();
+            data.pointerDrag = source;
+            foreach (IBeginDragHandler h in Handlers<IBeginDragHandler>(source)) Guard(() => h.OnBeginDrag(data));
+            foreach (IDragHandler h in Handlers<IDragHandler>(source)) Guard(() => h.OnDrag(data));
+            Transform drop = target.transform;
+            while (drop != null && Handlers<IDropHandler>(drop.gameObject).Count == 0) drop = drop.parent;
+            foreach (IDropHandler h in Handlers<IDropHandler>(drop == null ? null : drop.gameObject)) Guard(() => h.OnDrop(data));
+            foreach (IEndDragHandler h in Handlers<IEndDragHandler>(source)) Guard(() => h.OnEndDrag(data));
+        }
+
+        // Moves a slider to the value, as dragging its handle does: its onValueChanged hears of the change.
+        static void Slide(string label, float value)
+        {
+            GameObject go = Target(label);
+            Slider slider = go == null ? null : (Slider)go.components.Find(c => c is Slider && !c.destroyed);
+            if (slider == null || !slider.interactable || !slider.enabled)
+            {
+                Out.WriteLine("no such slider: " + label);
+                return;
+            }
+            mousePosition = offScreen;
+            pointerOverObject = true;
+            Guard(() => slider.value = value);
         }
 
         // Types into the selected input field if it is still active and interactable, else into the last active,
@@ -436,26 +566,44 @@ namespace UnityEngine
             Button b = null;
             InputField f = null;
             Text text = null;
+            Slider slider = null;
             foreach (Component c in go.components)
             {
                 if (c.destroyed) continue;
                 if (c is Button cb) b = cb;
                 if (c is InputField cf) f = cf;
                 if (c is Text ct) text = ct;
+                if (c is Slider cs) slider = cs;
             }
             if (b != null)
             {
-                lines.Add(indent + "[Button" + (b.interactable && b.enabled ? "" : ", disabled") + "] " + Escape(Label(go)));
+                lines.Add(indent + "[Button" + (b.interactable && b.enabled ? "" : ", disabled") + "] " + Escape(Label(go) == "" ? Place(go) : Label(go)));
+                return lines;
+            }
+            if (slider != null)
+            {
+                lines.Add(indent + "[Slider] " + Place(go) + " " + slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 return lines;
             }
             if (f != null)
             {
-                lines.Add(indent + "[InputField] " + Escape(f.text));
+                lines.Add(indent + "[InputField] " + Place(go) + ": " + Escape(f.text));
                 return lines;
             }
             if (text != null && !string.IsNullOrEmpty(text.text)) lines.Add(indent + "Text: " + Escape(text.text));
             foreach (Transform c in t.children.ToArray()) lines.AddRange(Lines(c, depth + 1));
-            if (lines.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + go.name);
+            // an object that takes pointer events and shows no label: by its name, with the pictures it holds
+            List<string> events = new List<string>();
+            if (Handlers<IPointerClickHandler>(go).Count > 0) events.Add("Click");
+            if (Handlers<IBeginDragHandler>(go).Count > 0) events.Add("Drag");
+            if (Handlers<IDropHandler>(go).Count > 0) events.Add("Drop");
+            List<string> holds = new List<string>();
+            foreach (Transform c in t.children)
+            {
+                if (c.gameObject.activeSelf && c.gameObject.components.Exists(r => r is SpriteRenderer)) holds.Add(c.name);
+            }
+            if (events.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + "[" + string.Join(", ", events) + "] " + Place(go) + (holds.Count > 0 ? " (" + string.Join(", ", holds) + ")" : ""));
+            else if (lines.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + go.name);
             return lines;
         }
 

@@ -1,4 +1,5 @@
-// Plain stand-in for Unity's API (no engine, no rendering): Input, fed by Engine's `key` and `type` lines. No mouse.
+// Plain stand-in for Unity's API (no engine, no rendering): Input, fed by Engine's input lines: keys from `key` and
+// `type`, the mouse from `click` and `hover` (the left button, 0, is down for the frame of a click on a map object).
 namespace UnityEngine
 {
     public enum KeyCode
@@ -14,10 +15,13 @@ namespace UnityEngine
 
         public static bool GetKeyUp(KeyCode key) { return Engine.keysUp.Contains(key); }
 
-        public static bool anyKey { get { return Engine.keysDown.Count > 0; } }
+        public static bool anyKey { get { return Engine.keysDown.Count > 0 || Engine.buttonsDown.Count > 0; } }
 
-        // The mouse is outside the window.
-        public static Vector3 mousePosition { get { return new Vector3(-1f, -1f, 0f); } }
+        public static bool GetMouseButtonDown(int button) { return Engine.buttonsDown.Contains(button); }
+
+        public static bool GetMouseButton(int button) { return Engine.buttonsDown.Contains(button); }
+
+        public static Vector3 mousePosition { get { return Engine.mousePosition; } }
 
         public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
     }

@@ -22,6 +22,22 @@ namespace UnityEngine
             return inside;
         }
 
+        // Points inside the collider to point at: the middle of each outline, then halfway and most of the way to its corners.
+        internal List<Vector2> Points()
+        {
+            List<Vector2> points = new List<Vector2>();
+            foreach (float f in new[] { 0f, 0.5f, 0.85f })
+            {
+                foreach (Vector2[] path in WorldPaths())
+                {
+                    Vector2 middle = Vector2.zero;
+                    foreach (Vector2 corner in path) middle = middle + corner * (1f / path.Length);
+                    foreach (Vector2 corner in f == 0f ? new[] { middle } : path) points.Add(middle + (corner - middle) * f);
+                }
+            }
+            return points.FindAll(Contains);
+        }
+
         protected Vector2[] ToWorld(Vector2[] local)
         {
             Vector2[] world = new Vector2[local.Length];

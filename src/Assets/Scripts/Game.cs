@@ -144,7 +144,7 @@ public class Game : MonoBehaviour
     // The scene: cameras, the canvas and its layout, the tooltip and the background image.
     private void BuildScene()
     {
-        Make("UICamera", null).AddComponent<Camera>();
+        Make("UICamera", null).AddComponent<Camera>().cullingMask = 1 << LAYER_MASK_UI;
         canvas = Make("Canvas", null).transform;
         canvas.gameObject.AddComponent<Canvas>().sortingLayerName = SORTING_LAYER_UI;
         Transform layout = Make("Layout", canvas).transform;
@@ -584,7 +584,7 @@ public class Game : MonoBehaviour
         GameObject go = Make("Hex Builder", null);
         MakePath(go.transform, "Locations Background/Scroll Rect/Scroll Rect Content Location Inspector");
         Transform inputs = MakePath(go.transform, "PanelInputs").transform;
-        MakePath(inputs, "TypeDropdown").AddComponent<Dropdown>();
+        Dropdown typeDropdown = MakePath(inputs, "TypeDropdown").AddComponent<Dropdown>();
         InputField rotationInput = MakePath(inputs, "RotationInput").AddComponent<InputField>();
         Slider rotationSlider = MakePath(inputs, "RotationSlider").AddComponent<Slider>();
         InputField scaleInput = MakePath(inputs, "ScaleInput").AddComponent<InputField>();
@@ -595,6 +595,7 @@ public class Game : MonoBehaviour
         view.variantPrefab = locationPrefab;
         view.buttonPrefab = buttonPrefab;
         go.AddComponent<HexBuilderInput>();
+        typeDropdown.onValueChanged.AddListener(v => view.SetType());
         rotationSlider.onValueChanged.AddListener(v => view.SetRotationSlider());
         scaleSlider.onValueChanged.AddListener(v => view.SetScaleSlider());
         rotationInput.onEndEdit.AddListener(s => view.SetRotationInput());

@@ -1,5 +1,6 @@
-// Plain stand-in for Unity's API (no engine, no rendering): UnityEngine.EventSystems. Engine's `click` and `hover`
-// lines send the pointer events; the pointer is over the clicked object during the frame of the click, else over none.
+// Plain stand-in for Unity's API (no engine, no rendering): UnityEngine.EventSystems. Engine's `click`, `hover` and
+// `drag` lines send the pointer events; the pointer is over a UI object during the frame it is clicked, dragged onto or
+// slid, else over none (over the map objects it points at, IsPointerOverGameObject stays false).
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
@@ -51,17 +52,21 @@ namespace UnityEngine.EventSystems
 
     public interface IBeginDragHandler : IEventSystemHandler
     {
+        void OnBeginDrag(PointerEventData eventData);
     }
 
     public interface IDragHandler : IEventSystemHandler
     {
+        void OnDrag(PointerEventData eventData);
     }
 
     public interface IEndDragHandler : IEventSystemHandler
     {
+        void OnEndDrag(PointerEventData eventData);
     }
 
     public interface IDropHandler : IEventSystemHandler
     {
+        void OnDrop(PointerEventData eventData);
     }
 }

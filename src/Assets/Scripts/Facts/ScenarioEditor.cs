@@ -193,7 +193,8 @@ public class ScenarioEditor: AbstractFact {
 
 	// the tool bar's Add Unit: a first line squad of the Scenario Attacker in the selected location
 	public void Command_AddUnit(string actor) {
-		Command_AddSquad(actor, ww2t.scenario.scenarioAttacker, Scenario.SCENARIO_ATTACKER, MMC.CLAZZ_FIRST_LINE, "0", ww2t.selection.GetLocation(actor).id.ToString());
+		Location location = ww2t.selection.GetLocation(actor);
+		Command_AddSquad(actor, ww2t.scenario.scenarioAttacker, Scenario.SCENARIO_ATTACKER, MMC.CLAZZ_FIRST_LINE, "0", location == null ? "-1" : location.id.ToString());
 	}
 
 	// *** SMC ***
