@@ -96,6 +96,28 @@ public class CloseCombatTests
 	}
 
 	[Fact]
+	public void LeadersAndUnitsAreDraggedInTheCloseCombatInspector()
+	{
+		Harness h = new Harness();
+		WW2T ww2t = ToCloseCombat(h, 3, 3);
+		CloseCombatAttack ccA = ww2t.scenario.GetCloseCombatAttack(ww2t.map.GetLocationByID(90));
+		// each side drops its leader onto its squad and locks it (the German first)
+		string screen = h.Do("click Hex 5,2 OpenGround", "screen");
+		Assert.Contains("[Drag, Drop] CC SMC Counter Col(Clone) #1 (German Leader)", screen);
+		Assert.Contains("[Drag, Drop] CC Counter Col(Clone) #3 (Russian Squad)", screen);
+		h.Do("drag CC SMC Counter Col(Clone) #1 to CC Counter Col(Clone) #1", "click Lock Leader", "key Tab", "click Hex 5,2 OpenGround",
+			"drag CC SMC Counter Col(Clone) #2 to CC Counter Col(Clone) #3", "click Lock Leader", "key Tab");
+		Assert.Equal(4, ccA.smcToMMC[(SMC)U(ww2t, 5)].id);
+		Assert.Equal(7, ccA.smcToMMC[(SMC)U(ww2t, 10)].id);
+		// the German shows the inspector again (deselect, select), attacks with its row, then drags a squad onto the second row
+		screen = h.Do("click Hex 5,2 OpenGround", "click Hex 5,2 OpenGround", "click Attack", "screen");
+		Assert.Contains("Text: 3:2", screen);
+		screen = h.Do("drag CC Counter Col(Clone) #2 to Column Attacker #2", "screen");
+		Assert.Contains("Text: 1:1", screen);
+		Assert.Contains(U(ww2t, 3), ccA.attackerGroupsOfAttacker[1].units);
+	}
+
+	[Fact]
 	public void CloseCombatOfBothSidesFromTheHotseatStart()
 	{
 		Harness h = new Harness();

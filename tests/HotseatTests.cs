@@ -71,6 +71,29 @@ public class HotseatTests
 	}
 
 	[Fact]
+	public void StackHoveredCounterAndHexClickedOnTheMapThenMoved()
+	{
+		Harness h = new Harness();
+		WW2T ww2t = h.game.ww2t;
+		// Rally and Prep Fire ended: the German movement phase
+		string screen = h.Do(Join(START, SETUP, new string[] { "click End Phase", "click Yes, end this phase", "key Tab", "click End Phase",
+			"key Tab", "click End Phase", "click Yes, end this phase", "screen" }));
+		Assert.Contains("[Map] German Leader on Hex 1,3 OpenGround", screen);
+		// the pointer rests on the stack of (1,3): the stack inspector shows leader 5, squad 2 with its LMG, squad 3
+		screen = h.Do("hover German Leader", "wait 20", "screen");
+		Assert.Contains("Text: Hex 1,3", screen);
+		Assert.Contains("[Click] Counter Col(Clone) #2 (German Squad)", screen);
+		// a click selects a counter, a shift-click adds one; a click on a hex selects it, the Move goes there
+		screen = h.Do("click Counter Col(Clone) #1", "shift-click Counter Col(Clone) #2", "click Hex 2,4 OpenGround", "screen");
+		Assert.Equal(new int[] { 5, 2 }, ww2t.selection.GetPlayerCounters(Scenario.SCENARIO_ATTACKER).ConvertAll(c => c.id));
+		Assert.Equal(20, ww2t.selection.GetLocation(Scenario.SCENARIO_ATTACKER).id);
+		Assert.Contains("[Button] Move", screen);
+		h.Do("click Move");
+		Assert.Equal(20, ((Unit)ww2t.GetCounterByID(2)).location.id);
+		Assert.Equal(11, ((Unit)ww2t.GetCounterByID(3)).location.id);
+	}
+
+	[Fact]
 	public void PlayerTurnsGoThroughThePhasesToTheEndOfTheScenario()
 	{
 		Harness h = new Harness();
@@ -172,8 +195,7 @@ public class HotseatTests
 		Assert.Equal(index, ww2t.scenario.commandIndex);
 
 		// faster: the slider at its left end is 0.1 seconds a command
-		GameObject.Find("Canvas/Log File/Panel/PanelButtons/Slider").GetComponent<Slider>().value = 0f;
-		screen = h.Do("click Continue", "wait 120", "screen");
+		screen = h.Do("slide Slider 0", "click Continue", "wait 120", "screen");
 		Assert.Contains("Text: Read speed 0.1 sec", screen);
 		Assert.Contains("Text: Phase\\nPrep Fire", screen);
 		Assert.False(ww2t.isLogReadFromDisk);

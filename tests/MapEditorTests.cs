@@ -19,7 +19,8 @@ public class MapEditorTests
 			string line = h.x + "," + h.y + ":";
 			foreach (Location l in h.locations.OrderBy(l => l.type).ThenBy(l => l.level))
 			{
-				line += " " + l.type + "/" + l.level + "/" + l.height + "/" + l.terrain.GetType().Name + "/" + l.terrain.rotation + "/" + l.terrain.scale + "/" + l.HasStairwellUp();
+				line += " " + l.type + "/" + l.level + "/" + l.height + "/" + l.terrain.GetType().Name + "/" + l.terrain.rotation + "/" + l.terrain.scale + "/" + l.HasStairwellUp()
+					+ "/" + l.terrain.GetMyType() + "/" + (l.terrain is Building b ? b.variantType : 0);
 			}
 			foreach (HexSide hs in h.hexSides)
 			{
@@ -36,12 +37,13 @@ public class MapEditorTests
 		Harness h = new Harness();
 		WW2T ww2t = h.game.ww2t;
 		string name = "test-map-" + System.Guid.NewGuid().ToString("N");
-		string output = h.Do("click Edit Map", "click New Map", "click Width Input", "type 4", "click Height Input", "type 3", "click Create", "click Show Console",
-			"click Console Input", Select(1, 1), "click Add Road", "click RotationInput", "type 60",
-			"click Console Input", Select(3, 1), "click Add Wood", "click Remove Terrain",
-			"click Console Input", Select(1, 2), "click Console Input", "type 0 engine SelectHexSide true false false 1 2 3", "click Add Wall",
-			"click Console Input", Select(3, 3), "click Add Grain",
-			"click Console Input", Select(2, 2), "click Add Stone Building", "click Add Building Story");
+		// hexes and hexsides are clicked on the map; the road made paved and turned with the slider, the building's last variant
+		string output = h.Do("click Edit Map", "click New Map", "click Width Input", "type 4", "click Height Input", "type 3", "click Create",
+			"click Hex 1,1 OpenGround", "click Add Road", "click TypeDropdown", "slide RotationSlider 1",
+			"click Hex 3,1 OpenGround", "click Add Wood", "click Remove Terrain",
+			"click Hex 1,2 OpenGround", "click HexSide Collider South", "click Add Wall",
+			"click Hex 3,3 OpenGround", "click Add Grain",
+			"click Hex 2,2 OpenGround", "click Add Stone Building", "click Location(Clone)", "click Add Building Story", "click Show Console");
 		Map map = ww2t.map;
 		Assert.Equal(6 * 5, map.hexagons.Length); // with the ring of offboard hexes
 		Assert.Equal(6, map.GetHex(2, 2).GetADJACENTHexes().Count);
@@ -52,6 +54,8 @@ public class MapEditorTests
 		Hex road = map.GetHex(1, 1);
 		Assert.True(road.GetTerrain().Is(typeof(Road)));
 		Assert.Equal(60f, road.GetTerrain().rotation);
+		Assert.Equal(1, road.GetTerrain().GetMyType());
+		Assert.Equal(7, ((Building)map.GetHex(2, 2).GetTerrain()).variantType);
 		Assert.True(road.GetHexSideByDirection(Direction.NorthEast).terrain.Is(typeof(Road)));
 		Assert.Single(map.GetHex(3, 1).locations);
 		Assert.True(map.GetHex(1, 3).GetHexSideByDirection(Direction.North).terrain.Is(typeof(Wall)));

@@ -38,6 +38,33 @@ public class RoutAdvancePhaseTests
 	}
 
 	[Fact]
+	public void SquadWithTwoSWsAbandonsOneBeforeItRoutsWithoutIt()
+	{
+		// the test's scenario copy: squad 12 in (2,2) holds the LMG 6 beside its MMG 13
+		OutpostMatch m = new OutpostMatch(s =>
+		{
+			int i = s.IndexOf("<id>6</id>");
+			string lmg = s.Substring(i, s.IndexOf("</Counter>", i) - i);
+			return s.Replace(lmg, lmg.Replace("<locationID>11</locationID>", "<locationID>18</locationID>").Replace("<isPossessedBy>2</isPossessedBy>", "<isPossessedBy>12</isPossessedBy>"));
+		});
+		m.EndPhasesTo(Scenario.PHASE_NAME_ROUT);
+		m.Select(G, 0, 12);
+		Assert.True(m.Do(G, "VoluntaryBreak"));
+		m.Select(G, 86);
+		Assert.True(m.Do(G, "Rout"));
+		// the rout waits for the abandon
+		Assert.Equal(18, m.Unit(12).location.id);
+		Assert.Contains("Text: Abandon SW(s) in order to Rout", m.Screen());
+		m.Select(G, 0, 13);
+		Assert.True(m.Do(G, "AbandonSW"));
+		Assert.Equal(86, m.Unit(12).location.id);
+		SupportWeapon mmg = (SupportWeapon)m.ww2t.GetCounterByID(13);
+		Assert.Equal(18, mmg.location.id);
+		Assert.False(mmg.isPossessed);
+		Assert.Equal(86, m.ww2t.GetCounterByID(6).location.id);
+	}
+
+	[Fact]
 	public void LowCrawlOneHexAlongTheRoutPathWithAllMF()
 	{
 		OutpostMatch m = new OutpostMatch();

@@ -32,7 +32,7 @@ public class ScenarioEditorTests
 			string output = h.Do(
 				Type("SelectHex true false true 3 5"), Type("SelectLocationAdd true false true 30"), "click Add Setup Area",
 				Type("SelectHex true false true 8 6"), "click Add Setup Area",
-				Type("DeselectAll true false true"), Type("SelectSetupArea true false true 17"), "click Remove Setup Area",
+				Type("DeselectAll true false true"), "click Add Unit", Type("SelectSetupArea true false true 17"), "click Remove Setup Area",
 				Type("SelectHex true false true 3 5"), "click Add Unit",
 				Type("SelectCounter true false true 18 false"), Type("SelectSetupArea true false true 16"), "click Assign Setup Cond",
 				Type("SelectCounter true false true 18 false"),
@@ -47,6 +47,7 @@ public class ScenarioEditorTests
 			Assert.DoesNotMatch("(?m)^Exception", output);
 			Assert.Contains("Assigned Turn, Phase, SetupArea # to PlayerCounters: 0, 0, 16", output);
 			Assert.Single(Regex.Matches(output, "Command SelectCounter failed"));
+			Assert.Contains("Location or hex not found", output);
 			Assert.Contains("Text: Rubble of WoodenBuilding", output);
 
 			Scenario s = h.game.ww2t.scenario;

@@ -5,9 +5,9 @@
 // active objects share is told apart by its place among them: "<label> #2". A map object (a 2D collider or sprite
 // outside the UI layer) is pointed at through the camera that shows it: the pointer stays there and a click presses the
 // left mouse button for the frame. `screen` prints the active objects that show something, indented two spaces a level:
-// "[Button] label", "[Button, disabled] label", "[InputField] text", "[Slider] name value", "Text: text", an object that
-// takes pointer events and shows no label by its name ("[Click, Drag, Drop] name #2 (what it holds)"), or the name of an
-// object above them.
+// "[Button] label", "[Button, disabled] label", "[InputField] name: text", "[Slider] name value", "Text: text", a map
+// object lying on another ("[Map] German Squad #2 on Hex 2,3 OpenGround"), an object that takes pointer events and shows
+// no label by its name ("[Click, Drag, Drop] name #2 (what it holds)"), or the name of an object above them.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -345,9 +345,12 @@ namespace UnityEngine
             return !rooted || t == null;
         }
 
+        // the active objects, kept while `screen` prints them
+        static List<GameObject> active;
+
         static List<GameObject> ActiveObjects()
         {
-            return AllTransforms().ConvertAll(t => t.gameObject).FindAll(g => g.activeInHierarchy);
+            return active ?? AllTransforms().ConvertAll(t => t.gameObject).FindAll(g => g.activeInHierarchy);
         }
 
         static string Label(GameObject go)
@@ -415,8 +418,7 @@ namespace UnityEngine
             }
             Vector3 point = go.transform.position;
             List<Vector2> points = collider == null ? new List<Vector2>() : collider.Points();
-            Vector2 free = points.Find(p => !AllTransforms().Exists(t => t.position.z < go.transform.position.z && t.gameObject.layer != 5 && t.gameObject.activeInHierarchy
-                && t.gameObject.components.Exists(c => c is Collider2D col && col.enabled && !col.destroyed && col.Contains(p))));
+            Vector2 free = points.Find(p => ColliderAt(p, t => t.position.z < go.transform.position.z) == null);
             if (points.Contains(free)) point = free;
             mousePosition = camera == null ? offScreen : camera.WorldToScreenPoint(point);
             if (mousePosition.x < 0 || mousePosition.y < 0 || mousePosition.x > Screen.width || mousePosition.y > Screen.height)
@@ -487,6 +489,14 @@ namespace UnityEngine
             if (!handled) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
         }
 
+        // The first active collider outside the UI layer that holds the point, of the objects that pass the test.
+        static Transform ColliderAt(Vector2 p, Predicate<Transform> test)
+        {
+            GameObject found = ActiveObjects().Find(go => go.layer != 5
+                && go.components.Exists(c => c is Collider2D col && col.enabled && !col.destroyed && test(go.transform) && col.Contains(p)));
+            return found == null ? null : found.transform;
+        }
+
         // Drags one object onto another: begin drag and drag on the first, drop on the second (or the nearest object above
         // it that takes a drop) with the first as the dragged one, end drag on the first.
         static void Drag(string from, string to)
@@ -550,10 +560,12 @@ namespace UnityEngine
         static string ScreenText()
         {
             StringBuilder sb = new StringBuilder();
+            active = ActiveObjects();
             foreach (Transform r in roots.ToArray())
             {
                 foreach (string line in Lines(r, 0)) sb.AppendLine(line);
             }
+            active = null;
             return sb.ToString();
         }
 
@@ -590,6 +602,15 @@ namespace UnityEngine
                 lines.Add(indent + "[InputField] " + Place(go) + ": " + Escape(f.text));
                 return lines;
             }
+            // a map object that lies on a sprite farther from the camera (a counter on its hex, a hexside on its hex)
+            Collider2D collider = (Collider2D)go.components.Find(c => c is Collider2D && !c.destroyed);
+            List<Vector2> middle = collider == null || go.layer == 5 ? new List<Vector2>() : collider.Points();
+            Transform under = middle.Count == 0 ? null : ColliderAt(middle[0], o => o.position.z > t.position.z && o.gameObject.components.Exists(c => c is SpriteRenderer));
+            if (under != null)
+            {
+                lines.Add(indent + "[Map] " + Place(go) + " on " + under.name);
+                return lines;
+            }
             if (text != null && !string.IsNullOrEmpty(text.text)) lines.Add(indent + "Text: " + Escape(text.text));
             foreach (Transform c in t.children.ToArray()) lines.AddRange(Lines(c, depth + 1));
             // an object that takes pointer events and shows no label: by its name, with the pictures it holds
@@ -597,14 +618,23 @@ namespace UnityEngine
             if (Handlers<IPointerClickHandler>(go).Count > 0) events.Add("Click");
             if (Handlers<IBeginDragHandler>(go).Count > 0) events.Add("Drag");
             if (Handlers<IDropHandler>(go).Count > 0) events.Add("Drop");
-            List<string> holds = new List<string>();
-            foreach (Transform c in t.children)
-            {
-                if (c.gameObject.activeSelf && c.gameObject.components.Exists(r => r is SpriteRenderer)) holds.Add(c.name);
-            }
+            List<string> holds = events.Count > 0 ? Pictures(t) : null;
             if (events.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + "[" + string.Join(", ", events) + "] " + Place(go) + (holds.Count > 0 ? " (" + string.Join(", ", holds) + ")" : ""));
             else if (lines.Count > 0 && (text == null || string.IsNullOrEmpty(text.text))) lines.Insert(0, indent + go.name);
             return lines;
+        }
+
+        // The names of the sprites below an object, the topmost of each branch, short of the objects that take pointer events.
+        static List<string> Pictures(Transform t)
+        {
+            List<string> names = new List<string>();
+            foreach (Transform c in t.children)
+            {
+                if (!c.gameObject.activeSelf || Handlers<IEventSystemHandler>(c.gameObject).Count > 0) continue;
+                if (c.gameObject.components.Exists(r => r is SpriteRenderer)) names.Add(c.name);
+                else names.AddRange(Pictures(c));
+            }
+            return names;
         }
 
         static string Escape(string s)
