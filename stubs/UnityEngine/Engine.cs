@@ -416,10 +416,9 @@ namespace UnityEngine
                     if (c is Camera cam && cam.enabled && (cam.cullingMask & (1 << go.layer)) != 0) camera = cam;
                 }
             }
-            Vector3 point = go.transform.position;
             List<Vector2> points = collider == null ? new List<Vector2>() : collider.Points();
-            Vector2 free = points.Find(p => ColliderAt(p, t => t.position.z < go.transform.position.z) == null);
-            if (points.Contains(free)) point = free;
+            int free = points.FindIndex(p => ColliderAt(p, t => t.position.z < go.transform.position.z) == null);
+            Vector3 point = free < 0 ? go.transform.position : (Vector3)points[free];
             mousePosition = camera == null ? offScreen : camera.WorldToScreenPoint(point);
             if (mousePosition.x < 0 || mousePosition.y < 0 || mousePosition.x > Screen.width || mousePosition.y > Screen.height)
             {
