@@ -391,13 +391,13 @@ namespace UnityEngine
             return go.name + (named.Count > 1 ? " #" + (named.IndexOf(go) + 1) : "");
         }
 
-        // The components of the object that handle an event of type T.
+        // The components of the object (none for no object) that handle an event of type T.
         static List<T> Handlers<T>(GameObject go)
         {
             List<T> handlers = new List<T>();
             foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
             {
-                if (c is T h && !c.destroyed) handlers.Add(h);
+                if (c is T h) handlers.Add(h);
             }
             return handlers;
         }
@@ -449,16 +449,9 @@ namespace UnityEngine
                 else Out.WriteLine("button is disabled: " + label);
                 return;
             }
-            bool handled = false;
-            foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
-            {
-                if (c is IPointerClickHandler h)
-                {
-                    handled = true;
-                    Guard(() => h.OnPointerClick(new PointerEventData()));
-                }
-            }
-            if (!handled) Out.WriteLine("no such button: " + label.Replace("\n", "\\n"));
+            List<IPointerClickHandler> clicked = Handlers<IPointerClickHandler>(go);
+            foreach (IPointerClickHandler h in clicked) Guard(() => h.OnPointerClick(new PointerEventData()));
+            if (clicked.Count == 0) Out.WriteLine("no such button: " + label.Replace("\n", "\\n"));
         }
 
         // Points at the object: the one pointed at before gets pointer exit, this one pointer enter.
@@ -467,25 +460,15 @@ namespace UnityEngine
             GameObject go = Target(label, true);
             bool onMap = go != null && PointAt(go);
             if (!onMap) mousePosition = offScreen;
-            if (hovered != null && hovered != go)
+            if (hovered != go)
             {
-                foreach (Component c in new List<Component>(hovered.components))
-                {
-                    if (c is IPointerExitHandler h) Guard(() => h.OnPointerExit(new PointerEventData()));
-                }
+                foreach (IPointerExitHandler h in Handlers<IPointerExitHandler>(hovered)) Guard(() => h.OnPointerExit(new PointerEventData()));
             }
             hovered = go;
             if (onMap) return;
-            bool handled = false;
-            foreach (Component c in go == null ? new List<Component>() : new List<Component>(go.components))
-            {
-                if (c is IPointerEnterHandler h)
-                {
-                    handled = true;
-                    Guard(() => h.OnPointerEnter(new PointerEventData()));
-                }
-            }
-            if (!handled) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
+            List<IPointerEnterHandler> entered = Handlers<IPointerEnterHandler>(go);
+            foreach (IPointerEnterHandler h in entered) Guard(() => h.OnPointerEnter(new PointerEventData()));
+            if (entered.Count == 0) Out.WriteLine("nothing to hover: " + label.Replace("\n", "\\n"));
         }
 
         // The first active collider outside the UI layer that holds the point, of the objects that pass the test.
