@@ -46,7 +46,7 @@ public class ScenarioEditorTests
 
 			Assert.DoesNotMatch("(?m)^Exception", output);
 			Assert.Contains("Assigned Turn, Phase, SetupArea # to PlayerCounters: 0, 0, 16", output);
-			Assert.Single(Regex.Matches(output, "Command SelectCounter failed"));
+			Assert.DoesNotContain("Command SelectCounter failed", output);
 			Assert.Contains("Location or hex not found", output);
 			Assert.Contains("Text: Rubble of WoodenBuilding", output);
 

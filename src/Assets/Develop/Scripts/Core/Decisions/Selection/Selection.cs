@@ -249,9 +249,9 @@ public class Selection : AbstractFact {
 		int id = Int32.Parse(id_);
 		bool withShift = Boolean.Parse(withShift_);
 		PlayerCounter playerCounter = (PlayerCounter) ww2t.scenario.GetCounterByID(id);
-		if (actor == WW2T.ACTOR_ENGINE || actor == ww2t.scenario.attacker) {
+		if (playerCounter != null && (actor == WW2T.ACTOR_ENGINE || actor == ww2t.scenario.attacker)) {
 			SelectCounter(actor, playerCounter, attacker, withShift);
-		} else if (actor == ww2t.scenario.defender) {
+		} else if (playerCounter != null && actor == ww2t.scenario.defender) {
 			SelectCounter(actor, playerCounter, defender, withShift);
 		}
 		PhaseCallback(actor);
