@@ -121,7 +121,7 @@ public class PlaceSmokeRule : AbstractPhaseRule {
      canDo = false;
     }
    }
-   else if (placingMMC.hex == targetLocation.hex && placingMMC.location.terrain.Is(typeof(Building)) && !placingMMC.location.hex.IsInteriorBuildingHex() && placingMMC.location.level - targetLocation.level == 1) {
+   else if (placingMMC.hex == targetLocation.hex && placingMMC.location.terrain.Is(typeof(Building)) && !placingMMC.location.hex.IsInteriorBuildingHex() && targetLocation.level - placingMMC.location.level == 1) {
     //2 Floor Up
     mf = 2;
    }
