@@ -72,8 +72,8 @@ public class ScenarioEditor: AbstractFact {
 		int dirY = int.Parse(dirY_);
 
 		List<Location> locations = new List<Location>();
-		for (int _x = x; _x >= 0; _x = _x + dirX)
-			for (int _y = y; _y < ww2t.map.dimY; _y = _y + dirY) {
+		for (int _x = x; _x >= 0 && _x < ww2t.map.dimX; _x = dirX == 0 ? ww2t.map.dimX : _x + dirX)
+			for (int _y = y; _y >= 0 && _y < ww2t.map.dimY; _y = dirY == 0 ? ww2t.map.dimY : _y + dirY) {
 				Hex hex = ww2t.map.GetHex(_x, _y);
 				if (!hex.IsOffboard()) {
 					foreach (Location location in hex.locations) {
