@@ -123,7 +123,7 @@ public class MapEditor : AbstractFact {
 	}
 	
 	public void Command_DeselectAll(string actor) {
-		if(fileNameMapLoaded == string.Empty) {
+		if(ww2t.map == null || string.IsNullOrEmpty(fileNameMapLoaded)) {
 			vM.Display("EnableMapEditorMenu", null);
 		} else {
 			vM.Display("EnableMapEditorLoadedMenu", null);
