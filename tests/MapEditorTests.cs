@@ -42,7 +42,7 @@ public class MapEditorTests
 			"click Hex 1,1 OpenGround", "click Add Road", "click TypeDropdown", "slide RotationSlider 1",
 			"click Hex 3,1 OpenGround", "click Add Wood", "click Remove Terrain",
 			"click Hex 1,2 OpenGround", "click HexSide Collider South", "click Add Wall",
-			"click Hex 3,3 OpenGround", "click Add Grain",
+			"click Hex 3,3 OpenGround", "click Add Grain", "click Hex 2,1 OpenGround", "click Remove Terrain",
 			"click Hex 2,2 OpenGround", "click Add Stone Building", "click Location(Clone)", "click Add Building Story", "click Show Console");
 		Map map = ww2t.map;
 		Assert.Equal(6 * 5, map.hexagons.Length); // with the ring of offboard hexes
@@ -68,6 +68,7 @@ public class MapEditorTests
 		Assert.NotSame(map, ww2t.map);
 		Assert.Equal(built, Signature(ww2t.map));
 		Assert.Contains("Map loaded", output);
+		Assert.Contains("Cannot remove Center location if there is no external location", output);
 		Assert.DoesNotContain("Exception", output);
 		Assert.DoesNotContain("failed", output);
 

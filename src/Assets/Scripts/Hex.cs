@@ -30,9 +30,12 @@ public class Hex : AbstractFact
         locationsByType = new Dictionary<string, SortedDictionary<int, Location>>();
         locationsByID = new Dictionary<int, Location>();
         hexSides = new List<HexSide>();
+        hexSidesByDirection = new Dictionary<Direction, HexSide>();
         foreach (Direction d in Map.ALL_DIRECTIONS)
         {
-            hexSides.Add(new HexSide(this, d, terrain_));
+            HexSide hs = new HexSide(this, d, terrain_);
+            hexSides.Add(hs);
+            hexSidesByDirection.Add(d, hs);
         }
         ww2t.map.RegisterTerrain(this, terrain_);
 
@@ -427,7 +430,7 @@ public class Hex : AbstractFact
 
     public int AddLocation(string type, int level, float height, Terrain2D terrain)
     {
-        if (terrain.Is(typeof(Building)) && GetLocation(type).terrain == terrain)
+        if (terrain.Is(typeof(Building)) && GetLocation(type) != null && GetLocation(type).terrain == terrain)
         {
             // same building already present: existing locations keep their type
         }
@@ -513,6 +516,7 @@ public class Hex : AbstractFact
         else
         {
             vM.Log("Cannot remove Center location if there is no external location");
+            return;
         }
 
         // unreference this terrain from this location

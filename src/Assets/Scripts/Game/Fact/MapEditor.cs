@@ -350,7 +350,6 @@ public class MapEditor : AbstractFact {
 	public void Command_RemoveLocation(string actor, string locationID_) {
 		Location l = ww2t.map.GetLocationByID(int.Parse(locationID_));
 		l.hex.RemoveLocation(l);
-		ww2t.Remove(l);
 		ww2t.inspection.Refresh();
 		ww2t.selection.DeselectAllLocations(actor);
 	}
@@ -381,6 +380,9 @@ public class MapEditor : AbstractFact {
 				}
 			} else {
 				attacker.hex.RemoveLocation(attacker);
+				if(attacker.hex.locations.Contains(attacker)) {
+					return;
+				}
 			}
 
 			attacker.terrain.Remove(ww2t);
