@@ -77,14 +77,14 @@ public class Infantry : Unit {
 
 	override public void Rout(float mfCost, Location location_) {
 		base.Rout(mfCost, location_);
-		foreach (SupportWeapon supportWeapon in weapons) {
+		foreach (SupportWeapon supportWeapon in supportWeapons) {
 			supportWeapon.SetLocation(location_);
 		}
 	}
 
 	override public void LowCrawl(float mfCost, Location location_) {
 		base.LowCrawl(mfCost, location_);
-		foreach (SupportWeapon supportWeapon in weapons) {
+		foreach (SupportWeapon supportWeapon in supportWeapons) {
 			supportWeapon.SetLocation(location_);
 		}
 	}
