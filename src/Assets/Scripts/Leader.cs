@@ -87,6 +87,7 @@ public class Leader : SMC {
 			string newLeadershipDRM = ww2t.nationalCapabilitiesChart.GetSMCReplacementLeadershipDRM(nationality, typeof(Leader).ToString(), morale.ToString(), leadershipDRM.ToString());
 			SMCCapability cap = ww2t.nationalCapabilitiesChart.GetSMCCapability(nationality, typeof(Leader).ToString(), newMorale, newLeadershipDRM);
 			morale = cap.morale;
+			brokenMorale = cap.brokenMorale;
 			leadershipDRM = cap.leadershipDRM;
 			returnedUnits.Add(this);
 		}
