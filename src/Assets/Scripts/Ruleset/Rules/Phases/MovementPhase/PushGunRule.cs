@@ -214,13 +214,15 @@ public class PushGunRule : AbstractPhaseRule
 
                     mfCost = unit.mfCostWouldBe;
                     mfCost *= 2; //double cost when Manhandling Gun
-                    manhandlingDRM.AddModifier(DRModifier.PUSH_GUN_MF_COST(mfCost));
+                    if (pushingUnits.Count == 0)
+                        manhandlingDRM.AddModifier(DRModifier.PUSH_GUN_MF_COST(mfCost));
 
                     float wouldBeMF = unit.GetMFWithWouldBeBonuses();
                     if (unit.mfRoadBonusWouldBe == 1)
                     {
                         wouldBeMF -= 1;
-                        manhandlingDRM.AddModifier(DRModifier.PUSH_GUN_CROSSING_ROAD_HEXSIDE());
+                        if (pushingUnits.Count == 0)
+                            manhandlingDRM.AddModifier(DRModifier.PUSH_GUN_CROSSING_ROAD_HEXSIDE());
                     }
                     if (wouldBeMF < mfCost)
                     {
@@ -310,8 +312,8 @@ public class PushGunRule : AbstractPhaseRule
             {
                 if (unit != this.gun.isPossessedByInfantry)
                 {
-                    Infantry pusher = (Infantry)unit;
-                    if (pusher.guns.Count > 0)
+                    Infantry pusher = unit as Infantry;
+                    if (pusher != null && pusher.guns.Count > 0)
                     {
                         tooltip = Tooltip.TOOLTIP_PUSH_GUN_OTHER_UNITS_GUNS;
                         canDo = false;
