@@ -59,7 +59,7 @@ public class MapInput : MonoBehaviour, InputInterface {
               hoverOverHexID = hex.id;
               hoverOverHexLastTime = Time.time;
             }
-            else if (hex != iM.ww2t.inspection.mapHex && (iM.ww2t.guiActor == WW2T.ACTOR_ENGINE || iM.ww2t.guiActor == iM.ww2t.scenario.attacker) ? !iM.ww2t.selection.IsAttackerHexSelected() : !iM.ww2t.selection.IsDefenderHexSelected() && Time.time > hoverOverHexLastTime + 0.3f) {
+            else if (hex != iM.ww2t.inspection.mapHex && ((iM.ww2t.guiActor == WW2T.ACTOR_ENGINE || iM.ww2t.guiActor == iM.ww2t.scenario.attacker) ? !iM.ww2t.selection.IsAttackerHexSelected() : !iM.ww2t.selection.IsDefenderHexSelected()) && Time.time > hoverOverHexLastTime + 0.3f) {
               iM.ww2t.inspection.InspectHex(hex);
             }
           }
