@@ -99,6 +99,7 @@ public class FileExplorerView : AbstractView {
 	}
 	
 	public void EnableSaveMatchAsMenu(string directoryPath_) {
+		mode = FileExplorerViewMode.SaveMatchAs;
 		Reset();
 		AddButtons(ITEMS_SAVE_MATCH_AS);
 		directoryPath = directoryPath_;

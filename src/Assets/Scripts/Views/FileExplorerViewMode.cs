@@ -6,5 +6,6 @@ public enum FileExplorerViewMode {
 	SelectScenarioOffline,
 	SelectScenarioOnline,
 	LoadLog,
-	WriteLog
+	WriteLog,
+	SaveMatchAs
 }
