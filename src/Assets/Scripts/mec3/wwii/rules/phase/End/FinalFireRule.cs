@@ -166,7 +166,10 @@ public class FinalFireRule : AbstractPhaseRule
                     }
 
                     fireGroup.AddGun(gun, ref canDo, ref tooltip, fireAttack);
-                    break;
+                    if (!canDo)
+                    {
+                        break;
+                    }
                 }
             }
             if (canDo)
