@@ -348,7 +348,7 @@ public class FirstFireRule : AbstractPhaseRule
                 ww2t.scenario.QueueEventFirst(new WW2TToHitEvent(WW2TEvent.NON_BLOCKING, actor, fireAttack, fireGroup, ww2t.scenario.phaseName));
                 foreach (Gun gun in fireGroup.guns)
                 {
-                    ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.actor, gun, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
+                    ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.defender, gun, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
                 }
             }
 
