@@ -126,7 +126,7 @@ public class Unit : PlayerCounter
 		locationsPassed.Add(location.id);
 		if(!differentLocationsPassed.Contains(targetLocation.id) && targetLocation.id != locationsPassed[0])
 		{
-			differentLocationsPassed.Add(location.id);
+			differentLocationsPassed.Add(targetLocation.id);
 		}
 
 		hasMoved = true;
@@ -346,7 +346,7 @@ public class Unit : PlayerCounter
 		PinTaskCheckResult pinTaskCheckResult = new PinTaskCheckResult(ww2t, this, roll, number);
 		Report(ReportEvent.PTC_ID, pinTaskCheckResult.originalDR, pinTaskCheckResult.finalDR);
 
-		if(roll.sum > GetMorale())
+		if(pinTaskCheckResult.finalDR > GetMorale())
 		{
 			Pin();
 			if(!isBroken)
@@ -452,6 +452,7 @@ public class Unit : PlayerCounter
 			if(diceRoll.sum > GetMorale() + GetELR())
 			{
 				List<Unit> units = ReplaceUnit();
+				moraleCheckResult.result = MoraleCheckResult.BROKEN;
 				foreach(Unit u in units)
 				{
 					u.Break();
@@ -781,6 +782,8 @@ public class Unit : PlayerCounter
 	public void GiveUpCrestPosition()
 	{
 		hasCrestStatus = false;
+		crestHexSides.Clear();
+		crestHexSideDirections.Clear();
 		Report(ReportEvent.FORFEIT_CREST_ID);
 	}
 
