@@ -379,7 +379,7 @@ public class DashRule : AbstractPhaseRule
             {
                 if (isDummyStackRemoved)
                 {
-                    foreach (Unit u in defenderUnits)
+                    foreach (Unit u in roadLocation.GetUnits(ww2t.scenario.defender))
                         u.Unconceal();
                     MovementRule.ShowDummyStackRemovedEvent(ww2t, ww2t.scenario.defender, moveToLocation);
                 }
