@@ -94,14 +94,25 @@ public class FireGroup {
 	public void SetupFromIDs(FireAttack fireAttack) {
 		bool canDo = true;
 		string tooltip = string.Empty;
-		foreach (int id in unitIDs.ToArray()) {
+		int[] savedUnitIDs = unitIDs.ToArray();
+		int[] savedLeaderIDs = leaderIDs.ToArray();
+		int[] savedSWIDs = swIDs.ToArray();
+		int[] savedGunIDs = gunIDs.ToArray();
+		unitIDs.Clear();
+		leaderIDs.Clear();
+		swIDs.Clear();
+		gunIDs.Clear();
+		foreach (int id in savedUnitIDs) {
 			AddUnit(ww2t.scenario.GetUnitKIAOrNotByID(id), ref canDo, ref tooltip, fireAttack);
 		}
-		foreach (int id in leaderIDs.ToArray()) {
+		foreach (int id in savedLeaderIDs) {
 			AddUnit(ww2t.scenario.GetUnitKIAOrNotByID(id), ref canDo, ref tooltip, fireAttack);
 		}
-		foreach (int id in swIDs.ToArray()) {
+		foreach (int id in savedSWIDs) {
 			AddSupportWeapon((SupportWeapon)ww2t.scenario.GetCounterByID(id), ref canDo, ref tooltip, fireAttack);
+		}
+		foreach (int id in savedGunIDs) {
+			AddGun((Gun)ww2t.scenario.GetCounterByID(id), ref canDo, ref tooltip, fireAttack);
 		}
 	}
 
@@ -143,7 +154,7 @@ public class FireGroup {
                         canDo = false;
 					} else {
 						fGFP.SetBaseValue(mmc.fp);
-						if (ww2t.scenario.phaseName == Scenario.PHASE_NAME_ADVANCING_FIRE && mmc.assaultFire && !mmc.isBoundingFire && !fGFP.HasFPModifier(FPModifier.LONG_RANGE_FIRE_NAME)) {
+						if (ww2t.scenario.phaseName == Scenario.PHASE_NAME_ADVANCING_FIRE && mmc.assaultFire && !mmc.isBoundingFire && !fGFP.HasFPModifier(FPModifier.LONG_RANGE_FIRE_NAME) && !IsLongRangeFire(mmc, fireAttack)) {
 							fGFP.SetToAssaultFire();
 						}
 					}
@@ -509,6 +520,15 @@ public class FireGroup {
 			tooltip = Tooltip.TOOLTIP_RANGE_OUT_OF_REACH;
 			canDo = false;
 		}
+	}
+
+	private bool IsLongRangeFire(MMC mmc, FireAttack fireAttack) {
+		foreach (KeyValuePair<Location, FireAttackTargetLocation> kVP in fireAttack.target.fireAttackTargetLocations) {
+			if (kVP.Value.location.hex.DistanceFrom(mmc.hex) > mmc.range) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	float DistanceToClosestKnownEnemyUnit(Unit u, int maxRadius, string enemy) {
