@@ -137,6 +137,7 @@ public class InspectorHexView : AbstractView {
 			SetLocationSelection(l);
 			ResetProperties();
 			InspectProperties();
+			InspectSetupAreas();
 		}
 	}
 	
@@ -152,6 +153,7 @@ public class InspectorHexView : AbstractView {
 			SetLocationSelection(l);
 			ResetProperties();
 			InspectProperties();
+			InspectSetupAreas();
 		}
 	}
 	
