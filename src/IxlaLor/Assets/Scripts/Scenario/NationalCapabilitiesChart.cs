@@ -24,7 +24,7 @@ public class NationalCapabilitiesChartEntry
         gunEntriesIndexed = new Dictionary<string, GunCapability>();
     }
 
-    public NationalCapabilitiesChartEntry(string nationality_, float leaderGenerationFactor_, int heatOfBattleDRM_, int smoke_, List<MMCCapability> mmcCapabilities_, List<SMCCapability> smcCapabilities_, List<SWCapability> swCapabilities_, List<GunCapability> gunCapabilities_)
+    public NationalCapabilitiesChartEntry(string nationality_, float leaderGenerationFactor_, int heatOfBattleDRM_, int smoke_, List<MMCCapability> mmcCapabilities_, List<SMCCapability> smcCapabilities_, List<SWCapability> swCapabilities_, List<GunCapability> gunCapabilities_) : this()
     {
         this.nationality = nationality_;
         this.leaderGenerationFactor = leaderGenerationFactor_;
