@@ -270,7 +270,7 @@ public class Net : Photon.PunBehaviour
 			else {
 				game.vM.Log ("Client with IP " + player.ipAddress + " disconnected");
 				if (Network.isClient) {
-					StartReceivingIP(string.Empty);
+					StartReceivingIP(password);
 				}
 				else {
 					StartBroadcastingIP();
