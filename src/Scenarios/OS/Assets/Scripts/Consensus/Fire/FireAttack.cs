@@ -231,7 +231,7 @@ public class FireAttack
                             {
                                 if ((fatu.losDependentDRM.GetModifier(DRModifier.GUN_SHIELD_NAME) != 0) && (temDRM < 2)
                                 && ((Infantry)fatu.unit).guns[0].coveredArc.CoversLocation(fireGroupFP.unit.location)
-                                && (fireGroupFP.unit.location.hex.DistanceFrom(fireGroupFP.unit.hex) > 0))
+                                && (fireGroupFP.unit.location.hex.DistanceFrom(fatu.unit.location.hex) > 0))
                                 {
                                     temDRM = fatu.losDependentDRM.GetModifier(DRModifier.GUN_SHIELD_NAME);
                                 }
