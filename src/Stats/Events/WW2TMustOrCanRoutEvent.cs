@@ -232,6 +232,16 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 		float mFOfShortestPathAndAddToPath = GetMFOfShortestPathAndAddToPath(routingUnit.location, l, list);
 		if (mFOfShortestPathAndAddToPath <= lowestMF)
 		{
+			if (mFOfShortestPathAndAddToPath < lowestMF)
+			{
+				foreach (Location targetLocation in targetLocations)
+				{
+					targetLocation.hex.isTarget = false;
+					targetLocation.hex.RefreshRoutTarget();
+				}
+				targetLocations.Clear();
+				paths.Clear();
+			}
 			l.hex.isTarget = true;
 			targetLocations.Add(l);
 			paths.Add(l.id, list);
