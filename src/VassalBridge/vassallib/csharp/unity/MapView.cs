@@ -574,6 +574,11 @@ public class MapView : AbstractView
 
 	private void SelectHexVertexInternal(HexVertex hV, SelectionContainerMapView selectionContainer, bool mySelection)
 	{
+		bool isInSetupMode = (vM.game.ww2t.ww2tmode == WW2TMode.Scenario && vM.game.ww2t.scenario.phaseName == Scenario.PHASE_NAME_SETUP) ? true : false;
+		if (isInSetupMode && !mySelection)
+		{
+			return;
+		}
 	    Transform tHS = Instantiate<GameObject>(transformTemplates[SpriteManager.SPRITE_MAP_SELECTION_HEXVERTEX_SELF].gameObject).transform;
 	    tHS.name = "HexVertex Selection " + hV.direction;
 	    tHS.GetComponent<Renderer>().enabled = true;
