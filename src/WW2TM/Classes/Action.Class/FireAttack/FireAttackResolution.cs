@@ -152,13 +152,15 @@ public class FireAttackResolution {
                     // Draw x (number) units randomly from target list
                     SortedList<int, int> list = ww2t.dice.RandomSelection(affectedUnits.Count);
                     int priorKey = 0;
+                    int killed = 0;
                     foreach (KeyValuePair<int, int> kvp in list) {
-                        if (unitsEliminated >= iftResult.number && kvp.Key < priorKey)
+                        if (killed >= iftResult.number && kvp.Key < priorKey)
                             break;
                         priorKey = kvp.Key;
 
                         affectedUnits[kvp.Value].KillInAction();
                         unitsEliminated++;
+                        killed++;
                     }
 
                     // Clean up killed units
@@ -184,11 +186,13 @@ public class FireAttackResolution {
                     SortedList<int, int> list = ww2t.dice.RandomSelection(affectedUnits.Count);
                     int priorKey = 0;
                     List<Unit> reducedUnits = new List<Unit>();
+                    int selected = 0;
                     foreach (KeyValuePair<int, int> kvp in list) {
-                        if (unitsReduced >= 1 && kvp.Key < priorKey)
+                        if (selected >= 1 && kvp.Key < priorKey)
                             break;
 
                         priorKey = kvp.Key;
+                        selected++;
                         if (affectedUnits[kvp.Value].Is(typeof(SMC))) {
                             SMC smc = (SMC)affectedUnits[kvp.Value];
                             smc.Wound();
