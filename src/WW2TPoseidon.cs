@@ -465,18 +465,18 @@ public class Scenario: AbstractFact {
     GatherLOSBetweenUnits(Scenario.SCENARIO_DEFENDER);
 
 
-    // known enemy units during rout
-    knownEnemyUnitsDuringRout = new Dictionary<Unit, List<Unit>>();
-    foreach (KeyPair kP in knownEnemyUnitIDsDuringRout) {
-
-      AddKnownEnemyUnitDuringRout(GetUnitKIAOrNotByID(kP.x), GetUnitKIAOrNotByID(kP.y));
-    }
-
     // units KIA
     unitsKIAByID = new Dictionary<int, Unit>();
     foreach (Unit u in unitsKIA) {
 
       unitsKIAByID.Add(u.id, u);
+    }
+
+    // known enemy units during rout
+    knownEnemyUnitsDuringRout = new Dictionary<Unit, List<Unit>>();
+    foreach (KeyPair kP in knownEnemyUnitIDsDuringRout) {
+
+      AddKnownEnemyUnitDuringRout(GetUnitKIAOrNotByID(kP.x), GetUnitKIAOrNotByID(kP.y));
     }
       
     // moving stacks
@@ -503,8 +503,10 @@ public class Scenario: AbstractFact {
 
     ww2t.Add(ecConditions);
 
-    foreach(WW2TEvent ev in eventQueue) {
-      ww2t.Add(ev);
+    if (eventQueue != null) {
+      foreach(WW2TEvent ev in eventQueue) {
+        ww2t.Add(ev);
+      }
     }
   }
 
@@ -550,7 +552,7 @@ public class Scenario: AbstractFact {
       ww2t.Remove(cC);
     }
 
-    foreach (WW2TEvent ev in eventQueue.ToArray()) {
+    foreach (WW2TEvent ev in GetEventQueue().ToArray()) {
 
       RemoveEvent(ev);
     }
