@@ -29,6 +29,7 @@ public class MoraleCheck {
 		units = units_;
 		number = number_;
 		diceRoll = diceRoll_;
+		leadershipDRMApplies = true;
 		Init();
 	}
 
