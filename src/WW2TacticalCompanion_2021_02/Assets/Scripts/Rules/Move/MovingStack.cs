@@ -263,6 +263,7 @@ public class MovingStack : AbstractFact {
 		path.Add(location);
 		locationIDs.Add(location.id);
 		mfSpent.Add(mf);
+		AdvanceFiredUponLists();
 		ShowEvent("Rout " + sl.hex.x + "," + sl.hex.y + " to " + location.hex.x + "," + location.hex.y, location, mf);
 		Refresh();
 	}
@@ -274,6 +275,7 @@ public class MovingStack : AbstractFact {
 		path.Add(location);
 		locationIDs.Add(location.id);
 		mfSpent.Add(mf);
+		AdvanceFiredUponLists();
 		ShowEvent("Low Crawl " + sl.hex.x + "," + sl.hex.y + " to " + location.hex.x + "," + location.hex.y, location, mf);
 		Refresh();
 	}
