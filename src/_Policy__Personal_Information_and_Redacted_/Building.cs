@@ -291,9 +291,11 @@ using System.Xml.Serialization;
                     Hex h2 = map.GetHexInDirectionOfRotation(h.x, h.y, rotation + 0f);
 					Hex h3 = map.GetHexInDirectionOfRotation(h2.x, h2.y, rotation + 60f);
 					Hex h4 = map.GetHexInDirectionOfRotation(h3.x, h3.y, rotation + 120f);
+					Hex h5 = map.GetHexInDirectionOfRotation(h4.x, h4.y, rotation + 180f);
                     hexesInCreation.Add(h2);
                     hexesInCreation.Add(h3);
                     hexesInCreation.Add(h4);
+                    hexesInCreation.Add(h5);
 
 					worldPosX = h.worldPos.x;
 					worldPosY = h.worldPos.y;
@@ -301,6 +303,7 @@ using System.Xml.Serialization;
                     map.AddBuilding(h2, this);
 					map.AddBuilding(h3, this);
 					map.AddBuilding(h4, this);
+					map.AddBuilding(h5, this);
                 }
 				
 				else if(variantType == 2)
