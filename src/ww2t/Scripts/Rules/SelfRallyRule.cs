@@ -151,7 +151,7 @@ public class SelfRallyRule : AbstractPhaseRule {
 
 		    if( unitToSelfRally != null ) {
     			ww2t.scenario.infantriesAttemptedRally.Add( unitToSelfRally.id );
-	    		if( unitToSelfRally.Is( typeof( MMC ) ) ) {
+	    		if( isFieldPromotion && unitToSelfRally.Is( typeof( MMC ) ) ) {
 					ww2t.scenario.attackerFieldPromotionMMC = unitToSelfRally.id;
 				}
 			}
