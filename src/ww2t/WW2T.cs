@@ -231,6 +231,11 @@ public class WW2T
 
     public void WriteLogFile(string actor, string logFileName)
     {
+        if (logFileName == null || logFileName != Path.GetFileName(logFileName))
+        {
+            game.vM.Log("Invalid log file name " + logFileName, Game.LOG_TYPE_ERROR);
+            return;
+        }
         logFileWriter = new StreamWriter(Game.CONFIG[Game.CONFIG_DIR_LOGS] + logFileName);
         logFileWriter.AutoFlush = true;
         isLogWrittenToDisk = true;
