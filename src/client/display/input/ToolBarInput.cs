@@ -15,34 +15,26 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 
 	void Update(){
 		if (this.iM.ww2t.ww2tmode == WW2TMode.Scenario) {
-			bool flag = Input.GetKeyDown (KeyCode.P);
-			if (flag) {
-				bool flag2 = this.iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_HOTSEAT && this.iM.ww2t.guiActor != this.iM.ww2t.scenario.actor;
-				if (flag2) {
+			if (Input.GetKeyDown (KeyCode.P)) {
+				if (this.iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_HOTSEAT && this.iM.ww2t.guiActor != this.iM.ww2t.scenario.actor) {
 					this.iM.ww2t.Do (this.iM.ww2t.guiActor, "PassOtherPlayer");
 				} else {
 					this.iM.ww2t.Do (this.iM.ww2t.guiActor, "Pass");
 				}
 			}
-			bool flag3 = Input.GetKeyDown (KeyCode.Space);
-			if (flag3) {
+			if (Input.GetKeyDown (KeyCode.Space)) {
 				this.iM.ww2t.game.vM.Display ("RemoveTopMostEvent", null);
 			}
-			bool flag4 = Input.GetKeyDown (KeyCode.Tab);
-			if (flag4) {
-				bool flag5 = !this.iM.ww2t.game.gameInput.isTouchDown [0];
-				if (flag5) {
-					bool flag6 = this.iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_HOTSEAT;
-					if (flag6) {
+			if (Input.GetKeyDown (KeyCode.Tab)) {
+				if (!this.iM.ww2t.game.gameInput.isTouchDown [0]) {
+					if (this.iM.ww2t.scenarioPlayer.multiPlayerChoice == Scenario.MULTIPLAYER_TYPE_HOTSEAT) {
 						this.iM.ww2t.Do (WW2T.DONT_INCREASE_COMMAND_INDEX, this.iM.ww2t.guiActor, "SwitchPlayer", null, false, false, true);
 					}
 				}
 			}
 		}
-		bool flag7 = this.iM.ww2t.ww2tmode == WW2TMode.Scenario || this.iM.ww2t.ww2tmode == WW2TMode.MapEditor || this.iM.ww2t.ww2tmode == WW2TMode.ScenarioEditor;
-		if (flag7) {
-			bool flag8 = Input.GetKeyDown (KeyCode.Escape);
-			if (flag8) {
+		if (this.iM.ww2t.ww2tmode == WW2TMode.Scenario || this.iM.ww2t.ww2tmode == WW2TMode.MapEditor || this.iM.ww2t.ww2tmode == WW2TMode.ScenarioEditor) {
+			if (Input.GetKeyDown (KeyCode.Escape)) {
 				this.iM.ww2t.Do (WW2T.SELECT_COMMAND_INDEX, this.iM.ww2t.guiActor, "DeselectAll", null, true, true, false);
 			}
 		}
@@ -474,8 +466,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 		switch (item) {
 		case "End Phase":
 			{
-				bool flag = this.iM.ww2t.scenario.commandIndexAtPhaseStart == this.iM.ww2t.scenario.commandIndex - 1;
-				if (flag) {
+				if (this.iM.ww2t.scenario.commandIndexAtPhaseStart == this.iM.ww2t.scenario.commandIndex - 1) {
 					this.AskForEndPhaseWithoutAction ();
 				} else {
 					this.iM.ww2t.Do (this.iM.ww2t.guiActor, "EndPhase");
@@ -514,8 +505,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Road":
 			{
-				bool flag3 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag3) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddRoad", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						Road.TYPE_DIRT.ToString (),
@@ -527,8 +517,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Bridge":
 			{
-				bool flag4 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag4) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddBridge", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						Road.TYPE_PAVED.ToString (),
@@ -540,8 +529,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Gully":
 			{
-				bool flag5 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag5) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddGully", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -552,8 +540,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Orchard":
 			{
-				bool flag6 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag6) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddOrchard", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0"
@@ -563,8 +550,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Hedge":
 			{
-				bool flag7 = this.iM.ww2t.selection.GetAttackerLocation () != null && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE).Count > 0 && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].terrain.Is (typeof(OpenGround));
-				if (flag7) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE).Count > 0 && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].terrain.Is (typeof(OpenGround))) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddHedge", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						((int)this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].direction).ToString ()
@@ -574,8 +560,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Wall":
 			{
-				bool flag8 = this.iM.ww2t.selection.GetAttackerLocation () != null && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE).Count > 0 && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].terrain.Is (typeof(OpenGround));
-				if (flag8) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE).Count > 0 && this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].terrain.Is (typeof(OpenGround))) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddWall", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						((int)this.iM.ww2t.selection.GetHexSides (WW2T.ACTOR_ENGINE) [0].direction).ToString ()
@@ -585,8 +570,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Rubble Location\nStone":
 			{
-				bool flag9 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag9) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "RubbleLocation", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -597,8 +581,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Rubble Location\nWood":
 			{
-				bool flag10 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag10) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "RubbleLocation", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -609,8 +592,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Grain":
 			{
-				bool flag11 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag11) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddGrain", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -621,8 +603,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Wood":
 			{
-				bool flag12 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag12) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddWood", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -633,8 +614,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Stone Building":
 			{
-				bool flag13 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag13) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddStoneBuilding", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -647,8 +627,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Wood Building":
 			{
-				bool flag14 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag14) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddWoodBuilding", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -661,8 +640,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Factory Building":
 			{
-				bool flag15 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag15) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddFactoryBuilding", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -675,8 +653,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Rowhouse Building":
 			{
-				bool flag16 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag16) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddRowhouseBuilding", new string[] {
 						this.iM.ww2t.selection.GetAttackerLocation ().id.ToString (),
 						"0",
@@ -690,8 +667,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 		case "Add Building Story":
 			{
 				Location attackerLocation = this.iM.ww2t.selection.GetAttackerLocation ();
-				bool flag17 = attackerLocation != null && attackerLocation.terrain.Is (typeof(Building));
-				if (flag17) {
+				if (attackerLocation != null && attackerLocation.terrain.Is (typeof(Building))) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddLocation", new string[] {
 						attackerLocation.id.ToString (),
 						Location.TYPE_CENTER,
@@ -704,8 +680,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 		case "Remove Building Story":
 			{
 				Location attackerLocation2 = this.iM.ww2t.selection.GetAttackerLocation ();
-				bool flag18 = attackerLocation2 != null && attackerLocation2.terrain.Is (typeof(Building));
-				if (flag18) {
+				if (attackerLocation2 != null && attackerLocation2.terrain.Is (typeof(Building))) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "RemoveLocation", new string[] {
 						attackerLocation2.id.ToString ()
 					});
@@ -714,8 +689,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Add Stairwell":
 			{
-				bool flag19 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2;
-				if (flag19) {
+				if (this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2) {
 					Location l = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [0];
 					Location l2 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [1];
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "AddStairwell", new string[] {
@@ -729,8 +703,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Remove Stairwell":
 			{
-				bool flag20 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2;
-				if (flag20) {
+				if (this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2) {
 					Location l3 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [0];
 					Location l4 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [1];
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "RemoveStairwell", new string[] {
@@ -744,16 +717,14 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 			}
 		case "Remove Terrain":
 			{
-				bool flag21 = this.iM.ww2t.selection.GetAttackerLocation () != null;
-				if (flag21) {
+				if (this.iM.ww2t.selection.GetAttackerLocation () != null) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "RemoveTerrain", null);
 				}
 				break;
 			}
 		case "Test LOS":
 			{
-				bool flag22 = this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2;
-				if (flag22) {
+				if (this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor).Count == 2) {
 					this.iM.ww2t.Do (WW2T.ACTOR_ENGINE, "TestLOS", new string[] {
 						this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [0].id.ToString (),
 						this.iM.ww2t.selection.GetLocations (this.iM.ww2t.guiActor) [1].id.ToString ()
@@ -1004,8 +975,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 		case "End Rout\nof Unit":
 			{
 				WW2TMustOrCanRoutEvent wW2TMustOrCanRoutEvent = (WW2TMustOrCanRoutEvent)this.iM.ww2t.scenarioPlayer.GetBlockingEvent ();
-				bool flag23 = wW2TMustOrCanRoutEvent != null;
-				if (flag23) {
+				if (wW2TMustOrCanRoutEvent != null) {
 					bool mustRout = wW2TMustOrCanRoutEvent.routingUnit.mustRout;
 					if (mustRout) {
 						this.AskForEndRoutWithElimination ();
@@ -1033,10 +1003,8 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 		case "Commit\nClose Combat":
 			{
 				WW2TDeclareCCAttacksEvent wW2TDeclareCCAttacksEvent = (WW2TDeclareCCAttacksEvent)this.iM.ww2t.scenarioPlayer.GetBlockingEvent ();
-				bool flag24 = wW2TDeclareCCAttacksEvent != null;
-				if (flag24) {
-					bool flag25 = wW2TDeclareCCAttacksEvent.GetCloseCombatRule ().ccA.IsNoGroupAttacking (this.iM.ww2t.guiActor);
-					if (flag25) {
+				if (wW2TDeclareCCAttacksEvent != null) {
+					if (wW2TDeclareCCAttacksEvent.GetCloseCombatRule ().ccA.IsNoGroupAttacking (this.iM.ww2t.guiActor)) {
 						this.AskForCCWithoutAttacking ();
 					} else {
 						this.iM.ww2t.Do (this.iM.ww2t.guiActor, "CloseCombat");
@@ -1185,8 +1153,7 @@ public class ToolBarInput : MonoBehaviour, InputInterface {
 				break;
 			}
 		}
-		bool flag26 = command != null;
-		if (flag26) {
+		if (command != null) {
 			this.iM.ExecuteCommand (command);
 		}
 		this.iM.ww2t.game.vM.Display ("HideTooltip", null);
