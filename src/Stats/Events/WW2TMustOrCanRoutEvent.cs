@@ -149,31 +149,31 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 		paths = new Dictionary<int, List<Location>>();
 		lowestMF = 100f;
 		ClearPaths();
-		Dictionary<int, List<Location>> dictionary = new Dictionary<int, List<Location>>();
-		dictionary.Add(0, new List<Location>());
-		dictionary[0].Add(routingUnit.location);
+		Dictionary<int, List<Location>> reachableLocationsByRing = new Dictionary<int, List<Location>>();
+		reachableLocationsByRing.Add(0, new List<Location>());
+		reachableLocationsByRing[0].Add(routingUnit.location);
 		for (int i = 1; i <= 6; i++)
 		{
-			dictionary.Add(i, new List<Location>());
+			reachableLocationsByRing.Add(i, new List<Location>());
 			List<HexCubeCoord> ring = HexCubeCoord.RING(routingUnit.hex.cubeCoord, i);
-			foreach (HexCubeCoord item in ring)
+			foreach (HexCubeCoord cubeCoord in ring)
 			{
-				Hex hexByCubeCoord = ww2t.map.GetHexByCubeCoord(item);
+				Hex hexByCubeCoord = ww2t.map.GetHexByCubeCoord(cubeCoord);
 				if (hexByCubeCoord == null || hexByCubeCoord.GetTerrain().Is(typeof(Offboard)))
 				{
 					continue;
 				}
-				foreach (Location item2 in dictionary[i - 1])
+				foreach (Location previousRingLocation in reachableLocationsByRing[i - 1])
 				{
-					if (!hexByCubeCoord.IsAdjacent(item2.hex))
+					if (!hexByCubeCoord.IsAdjacent(previousRingLocation.hex))
 					{
 						continue;
 					}
 					foreach (Location location in hexByCubeCoord.locations)
 					{
-						if (location.type == Location.TYPE_CENTER && location.IsADJACENT(item2) && CanEnterLocation(u, location))
+						if (location.type == Location.TYPE_CENTER && location.IsADJACENT(previousRingLocation) && CanEnterLocation(u, location))
 						{
-							dictionary[i].Add(location);
+							reachableLocationsByRing[i].Add(location);
 							if ((location.terrain.Is(typeof(Building)) || location.terrain.Is(typeof(Wood))) && !location.HasRubble())
 							{
 								AddTargetLocation(location);
@@ -189,7 +189,7 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 					Location stairwellUpLocation = routingUnit.location.GetStairwellUpLocation();
 					if (CanEnterLocation(u, stairwellUpLocation))
 					{
-						dictionary[i].Add(stairwellUpLocation);
+						reachableLocationsByRing[i].Add(stairwellUpLocation);
 						AddTargetLocation(stairwellUpLocation);
 					}
 				}
@@ -198,7 +198,7 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 					Location stairwellDownLocation = routingUnit.location.GetStairwellDownLocation();
 					if (CanEnterLocation(u, stairwellDownLocation))
 					{
-						dictionary[i].Add(stairwellDownLocation);
+						reachableLocationsByRing[i].Add(stairwellDownLocation);
 						AddTargetLocation(stairwellDownLocation);
 					}
 				}
@@ -207,13 +207,13 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 			{
 				break;
 			}
-			if (dictionary[i].Count == 0)
+			if (reachableLocationsByRing[i].Count == 0)
 			{
 				if (i > 1)
 				{
-					foreach (Location item3 in dictionary[i - 1])
+					foreach (Location lastRingLocation in reachableLocationsByRing[i - 1])
 					{
-						AddTargetLocation(item3);
+						AddTargetLocation(lastRingLocation);
 					}
 				}
 				break;
@@ -228,11 +228,11 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 		{
 			return;
 		}
-		List<Location> list = new List<Location>();
-		float mFOfShortestPathAndAddToPath = GetMFOfShortestPathAndAddToPath(routingUnit.location, l, list);
-		if (mFOfShortestPathAndAddToPath <= lowestMF)
+		List<Location> path = new List<Location>();
+		float mfOfShortestPath = GetMFOfShortestPathAndAddToPath(routingUnit.location, l, path);
+		if (mfOfShortestPath <= lowestMF)
 		{
-			if (mFOfShortestPathAndAddToPath < lowestMF)
+			if (mfOfShortestPath < lowestMF)
 			{
 				foreach (Location targetLocation in targetLocations)
 				{
@@ -244,72 +244,72 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 			}
 			l.hex.isTarget = true;
 			targetLocations.Add(l);
-			paths.Add(l.id, list);
+			paths.Add(l.id, path);
 			l.hex.RefreshRoutTarget();
-			lowestMF = mFOfShortestPathAndAddToPath;
+			lowestMF = mfOfShortestPath;
 		}
 	}
 
 	private float GetMFOfShortestPathAndAddToPath(Location start, Location goal, List<Location> path)
 	{
 		float result = 0f;
-		SortedList<float, Location> sortedList = new SortedList<float, Location>(new DuplicateKeyComparerLowToHigh<float>());
-		sortedList.Add(0f, start);
-		Dictionary<Location, Location> dictionary = new Dictionary<Location, Location>();
-		dictionary.Add(start, null);
-		Dictionary<Location, float> dictionary2 = new Dictionary<Location, float>();
-		dictionary2.Add(start, 0f);
-		int num = 0;
+		SortedList<float, Location> openLocations = new SortedList<float, Location>(new DuplicateKeyComparerLowToHigh<float>());
+		openLocations.Add(0f, start);
+		Dictionary<Location, Location> cameFrom = new Dictionary<Location, Location>();
+		cameFrom.Add(start, null);
+		Dictionary<Location, float> mfTo = new Dictionary<Location, float>();
+		mfTo.Add(start, 0f);
+		int steps = 0;
 		Location location = null;
-		while (sortedList.Count > 0 && num < 200)
+		while (openLocations.Count > 0 && steps < 200)
 		{
-			num++;
-			location = sortedList.Values[0];
-			sortedList.RemoveAt(0);
+			steps++;
+			location = openLocations.Values[0];
+			openLocations.RemoveAt(0);
 			if (location.Equals(goal))
 			{
 				break;
 			}
-			foreach (Location item in location.GetADJACENTLocations())
+			foreach (Location adjacentLocation in location.GetADJACENTLocations())
 			{
-				if (item.type != Location.TYPE_CENTER || nonEnterableLocations.Contains(item))
+				if (adjacentLocation.type != Location.TYPE_CENTER || nonEnterableLocations.Contains(adjacentLocation))
 				{
 					continue;
 				}
-				item.ResetStackingLimitSimulation(actor);
-				float num2 = item.SimulateStackingLimitAddCounter(actor, routingUnit);
-				float num3 = dictionary2[location] + ww2t.terrainChart.GetMF(location, item, routingUnit) + num2;
-				if (!dictionary2.ContainsKey(item) || num3 < dictionary2[item])
+				adjacentLocation.ResetStackingLimitSimulation(actor);
+				float stackingMF = adjacentLocation.SimulateStackingLimitAddCounter(actor, routingUnit);
+				float mf = mfTo[location] + ww2t.terrainChart.GetMF(location, adjacentLocation, routingUnit) + stackingMF;
+				if (!mfTo.ContainsKey(adjacentLocation) || mf < mfTo[adjacentLocation])
 				{
-					if (!dictionary2.ContainsKey(item))
+					if (!mfTo.ContainsKey(adjacentLocation))
 					{
-						dictionary2.Add(item, num3);
+						mfTo.Add(adjacentLocation, mf);
 					}
 					else
 					{
-						dictionary2[item] = num3;
+						mfTo[adjacentLocation] = mf;
 					}
-					float key = num3 + HexCubeCoord.DISTANCE(goal.hex.cubeCoord, item.hex.cubeCoord);
-					sortedList.Add(key, item);
-					if (dictionary.ContainsKey(item))
+					float estimatedMF = mf + HexCubeCoord.DISTANCE(goal.hex.cubeCoord, adjacentLocation.hex.cubeCoord);
+					openLocations.Add(estimatedMF, adjacentLocation);
+					if (cameFrom.ContainsKey(adjacentLocation))
 					{
-						dictionary[item] = location;
+						cameFrom[adjacentLocation] = location;
 					}
 					else
 					{
-						dictionary.Add(item, location);
+						cameFrom.Add(adjacentLocation, location);
 					}
 				}
 			}
 		}
 		if (location != null)
 		{
-			result = dictionary2[location];
+			result = mfTo[location];
 			location = goal;
 			path.Add(location);
 			while (!location.Equals(start))
 			{
-				location = dictionary[location];
+				location = cameFrom[location];
 				path.Insert(0, location);
 			}
 		}
@@ -318,37 +318,37 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 
 	public bool CanEnterLocation(Unit u, Location l)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool isEnemyOccupiedOrNearerToEnemy = false;
+		bool isADJACENTToKnownEnemy = false;
 		string otherSide = ww2t.scenario.GetOtherSide(u.owner);
 		if (l.GetUnits(otherSide).Count > 0)
 		{
-			flag = true;
+			isEnemyOccupiedOrNearerToEnemy = true;
 		}
 		else
 		{
-			foreach (Unit knownEnemyUnitsDuringRout in ww2t.scenario.GetKnownEnemyUnitsDuringRout(u))
+			foreach (Unit knownEnemyUnit in ww2t.scenario.GetKnownEnemyUnitsDuringRout(u))
 			{
-				float num = routingUnit.hex.DistanceFrom(knownEnemyUnitsDuringRout.hex);
-				float num2 = l.hex.DistanceFrom(knownEnemyUnitsDuringRout.hex);
-				if (num2 < num)
+				float routingUnitDistance = routingUnit.hex.DistanceFrom(knownEnemyUnit.hex);
+				float locationDistance = l.hex.DistanceFrom(knownEnemyUnit.hex);
+				if (locationDistance < routingUnitDistance)
 				{
-					flag = true;
+					isEnemyOccupiedOrNearerToEnemy = true;
 					break;
 				}
-				if (knownEnemyUnitsDuringRout.location.IsADJACENT(l))
+				if (knownEnemyUnit.location.IsADJACENT(l))
 				{
-					flag2 = true;
+					isADJACENTToKnownEnemy = true;
 					break;
 				}
 			}
 		}
-		bool flag3 = !(flag || flag2);
-		if (!flag3)
+		bool canEnter = !(isEnemyOccupiedOrNearerToEnemy || isADJACENTToKnownEnemy);
+		if (!canEnter)
 		{
 			nonEnterableLocations.Add(l);
 		}
-		return flag3;
+		return canEnter;
 	}
 
 	public bool IsOnePathValid(Location location, float mfCost)
@@ -357,11 +357,11 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 		pathStep = 1;
 		foreach (KeyValuePair<int, List<Location>> path in paths)
 		{
-			Location location2 = path.Value[pathStep];
-			location2.ResetStackingLimitSimulation(actor);
-			float num = location2.SimulateStackingLimitAddCounter(actor, routingUnit);
-			float num2 = ww2t.terrainChart.GetMF(path.Value[pathStep - 1], location2, routingUnit) + num;
-			if (!(mfCost == num2))
+			Location pathLocation = path.Value[pathStep];
+			pathLocation.ResetStackingLimitSimulation(actor);
+			float stackingMF = pathLocation.SimulateStackingLimitAddCounter(actor, routingUnit);
+			float mf = ww2t.terrainChart.GetMF(path.Value[pathStep - 1], pathLocation, routingUnit) + stackingMF;
+			if (!(mfCost == mf))
 			{
 				continue;
 			}
@@ -373,7 +373,7 @@ public class WW2TMustOrCanRoutEvent : WW2TEvent
 					break;
 				}
 			}
-			else if (location == location2)
+			else if (location == pathLocation)
 			{
 				result = true;
 				break;
