@@ -35,25 +35,25 @@ public class WW2TLLMCEvent : WW2TEvent
 
 	public override void Display()
 	{
-		List<Unit> list = new List<Unit>();
-		List<Unit> list2 = new List<Unit>();
+		List<Unit> affectedUnits = new List<Unit>();
+		List<Unit> leaderStackUnits = new List<Unit>();
 		if (ww2t.scenario.phaseName == Scenario.PHASE_NAME_MOVEMENT && leader.owner == ww2t.scenario.attacker && leader.hasMoved)
 		{
 			MovingStack lastMovingStackAtLocation = ww2t.scenario.GetLastMovingStackAtLocation(leader.location);
 			if (lastMovingStackAtLocation != null)
 			{
-				list2 = lastMovingStackAtLocation.GetUnits();
+				leaderStackUnits = lastMovingStackAtLocation.GetUnits();
 			}
 		}
 		else
 		{
-			list2 = leader.location.GetUnits(leader.owner);
+			leaderStackUnits = leader.location.GetUnits(leader.owner);
 		}
-		foreach (Unit item in list2)
+		foreach (Unit unit in leaderStackUnits)
 		{
-			if (item.IsInPlay() && item.GetMorale() < leader.GetMorale())
+			if (unit.IsInPlay() && unit.GetMorale() < leader.GetMorale())
 			{
-				list.Add(item);
+				affectedUnits.Add(unit);
 			}
 		}
 		ViewEvent viewEvent = new ViewEvent(leader.location);
@@ -61,24 +61,24 @@ public class WW2TLLMCEvent : WW2TEvent
 		viewEvent.AddValue("LLMC");
 		viewEvent.AddValue("by " + ww2t.scenario.GetNationalityBySide(leader.owner), Color.blue);
 		viewEvent.AddLine();
-		if (list.Count == 0)
+		if (affectedUnits.Count == 0)
 		{
 			viewEvent.AddValue("No Units affected");
 		}
 		else
 		{
-			int num = ((leader.GetLeadershipDRM() < 0) ? Mathf.Abs(leader.GetLeadershipDRM()) : 0);
-			MoraleCheck moraleCheck = new MoraleCheck(list, num, false);
+			int leadershipDRMIncrease = ((leader.GetLeadershipDRM() < 0) ? Mathf.Abs(leader.GetLeadershipDRM()) : 0);
+			MoraleCheck moraleCheck = new MoraleCheck(affectedUnits, leadershipDRMIncrease, false);
 			viewEvent.AddValue("Units failed MC: ");
-			if (list.Count == 0)
+			if (affectedUnits.Count == 0)
 			{
 				viewEvent.AddValue("-");
 			}
 			else
 			{
-				foreach (Unit item2 in list)
+				foreach (Unit affectedUnit in affectedUnits)
 				{
-					viewEvent.AddValue("#" + item2.id + " ");
+					viewEvent.AddValue("#" + affectedUnit.id + " ");
 				}
 			}
 			viewEvent.AddLine();
