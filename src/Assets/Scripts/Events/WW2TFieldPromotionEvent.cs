@@ -48,7 +48,7 @@ public class WW2TFieldPromotionEvent : WW2TEvent
 	{
 		Leader leader = null;
 		DiceRoll diceRoll = ww2t.dice.Roll(1, 1, 6);
-		int num = diceRoll.sum;
+		int originalDR = diceRoll.sum;
 		DRM dRM = new DRM();
 		if (unit.nationality == Scenario.NATIONALITY_AMERICAN || unit.nationality == Scenario.NATIONALITY_GERMAN || unit.nationality == Scenario.NATIONALITY_BRITISH)
 		{
@@ -78,24 +78,24 @@ public class WW2TFieldPromotionEvent : WW2TEvent
 		viewEvent.AddLine();
 		viewEvent.AddValue("Field Promotion");
 		viewEvent.AddValue("by " + unit.nationality, Color.blue);
-		int num2 = num + (int)dRM.result;
+		int finalDR = originalDR + (int)dRM.result;
 		viewEvent.AddLine();
-		viewEvent.AddValue("Original dr + drm = Final dr " + num + "+" + dRM.result + " = " + num2, Color.magenta);
-		if (num2 < 7)
+		viewEvent.AddValue("Original dr + drm = Final dr " + originalDR + "+" + dRM.result + " = " + finalDR, Color.magenta);
+		if (finalDR < 7)
 		{
 			int squadSize = 0;
 			int mMCCondition = 0;
-			if (num2 == 6)
+			if (finalDR == 6)
 			{
 				squadSize = 6;
 				mMCCondition = 1;
 			}
-			else if (num2 == 4 || num2 == 5)
+			else if (finalDR == 4 || finalDR == 5)
 			{
 				squadSize = 7;
 				mMCCondition = 0;
 			}
-			else if (num2 == 2 || num2 == 3)
+			else if (finalDR == 2 || finalDR == 3)
 			{
 				squadSize = 8;
 				mMCCondition = 0;

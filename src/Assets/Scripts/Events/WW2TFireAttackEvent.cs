@@ -85,10 +85,10 @@ public class WW2TFireAttackEvent : WW2TEvent
 		fireAttack.isFireLaneDeclared = isFireLaneDeclared;
 		if (fireAttackType == FireAttackType.StandardOrWeaponOverrun || fireAttackType == FireAttackType.FinalFire || fireAttackType == FireAttackType.AdvancingFire || fireAttackType == FireAttackType.PlacedDC || (fireAttackType == FireAttackType.ThrownDC && phaseName != Scenario.PHASE_NAME_MOVEMENT))
 		{
-			List<Unit> list = new List<Unit>();
+			List<Unit> targetUnits = new List<Unit>();
 			foreach (int targetUnitID in targetUnitIDs)
 			{
-				list.Add(ww2t.scenario.GetUnitKIAOrNotByID(targetUnitID));
+				targetUnits.Add(ww2t.scenario.GetUnitKIAOrNotByID(targetUnitID));
 			}
 			fireAttack.SetupAttackedUnitsAndLocations(actor, locations, ref isValid, ref errors);
 		}
@@ -163,20 +163,20 @@ public class WW2TFireAttackEvent : WW2TEvent
 		fireAttack.ShowEvent(fireGroup, actor);
 		if (fireAttack.finalProtectiveFireUsed)
 		{
-			foreach (KeyValuePair<Location, List<Unit>> item in unitsUsingFPF)
+			foreach (KeyValuePair<Location, List<Unit>> fpfUnitsAtLocation in unitsUsingFPF)
 			{
-				MoraleCheck moraleCheck = new MoraleCheck(fireAttack.diceRoll, item.Value, 0);
-				ViewEvent viewEvent = new ViewEvent(item.Key);
+				MoraleCheck moraleCheck = new MoraleCheck(fireAttack.diceRoll, fpfUnitsAtLocation.Value, 0);
+				ViewEvent viewEvent = new ViewEvent(fpfUnitsAtLocation.Key);
 				viewEvent.AddLine();
 				viewEvent.AddValue("MC due to Units using FPF", Color.black);
 				viewEvent.AddValue(ww2t.scenario.GetNationalityBySide(actor), Color.blue);
 				viewEvent.AddLine();
-				viewEvent.AddValue("Loc #" + item.Key.id);
+				viewEvent.AddValue("Loc #" + fpfUnitsAtLocation.Key.id);
 				viewEvent.AddLine();
 				viewEvent.AddValue("Units ");
-				foreach (Unit item2 in item.Value)
+				foreach (Unit fpfUnit in fpfUnitsAtLocation.Value)
 				{
-					viewEvent.AddValue("#" + item2.id + " ");
+					viewEvent.AddValue("#" + fpfUnit.id + " ");
 				}
 				viewEvent.AddLine();
 				viewEvent.AddValue("KIA " + moraleCheck.unitsEliminated, Color.red);
@@ -309,37 +309,37 @@ public class WW2TFireAttackEvent : WW2TEvent
 
 	public void FinishFirstFire()
 	{
-		foreach (Unit item in fireGroup.mmcs)
+		foreach (Unit unit in fireGroup.mmcs)
 		{
-			if (!item.Is(typeof(MMC)))
+			if (!unit.Is(typeof(MMC)))
 			{
 				continue;
 			}
-			MMC mMC = (MMC)item;
-			movingStack.FiredUponBy(item);
-			if (mMC.hasFirstFired && !mMC.hasFinalFired)
+			MMC mmc = (MMC)unit;
+			movingStack.FiredUponBy(unit);
+			if (mmc.hasFirstFired && !mmc.hasFinalFired)
 			{
 				fireAttack.subsequentFirstFireUsed = true;
-				mMC.FinalFire();
+				mmc.FinalFire();
 			}
-			else if (mMC.hasFinalFired)
+			else if (mmc.hasFinalFired)
 			{
 				fireAttack.finalProtectiveFireUsed = true;
-				if (!unitsUsingFPF.ContainsKey(mMC.location))
+				if (!unitsUsingFPF.ContainsKey(mmc.location))
 				{
-					unitsUsingFPF.Add(mMC.location, new List<Unit>());
+					unitsUsingFPF.Add(mmc.location, new List<Unit>());
 				}
-				unitsUsingFPF[mMC.location].Add(mMC);
+				unitsUsingFPF[mmc.location].Add(mmc);
 			}
 			else
 			{
-				mMC.FirstFire();
+				mmc.FirstFire();
 			}
-			if (fireAttack.IsUnitToBeMarkedWithFireCounterDueToCowering(mMC))
+			if (fireAttack.IsUnitToBeMarkedWithFireCounterDueToCowering(mmc))
 			{
-				mMC.FinalFire();
+				mmc.FinalFire();
 			}
-			mMC.Refresh();
+			mmc.Refresh();
 		}
 		foreach (Leader leader in fireGroup.leaders)
 		{
@@ -359,15 +359,15 @@ public class WW2TFireAttackEvent : WW2TEvent
 		{
 			sw.isPossessedByInfantry.UseSupportWeapon(sw);
 			movingStack.FiredUponBy(sw);
-			bool flag = fireAttack.IsUnitToBeMarkedWithFireCounterDueToCowering(sw.isPossessedByInfantry);
-			bool flag2 = fireAttack.CheckForMalfunctionedSupportWeapon(sw);
+			bool isCowering = fireAttack.IsUnitToBeMarkedWithFireCounterDueToCowering(sw.isPossessedByInfantry);
+			bool hasMalfunctioned = fireAttack.CheckForMalfunctionedSupportWeapon(sw);
 			if (sw.hasFirstFired)
 			{
 				sw.hasFinalFired = true;
 			}
 			else if (!sw.hasFinalFired)
 			{
-				if (flag || flag2)
+				if (isCowering || hasMalfunctioned)
 				{
 					sw.hasFirstFired = true;
 					sw.hasFinalFired = true;

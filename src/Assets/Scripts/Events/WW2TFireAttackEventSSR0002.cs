@@ -29,23 +29,23 @@ public class WW2TFireAttackEventSSR0002 : WW2TFireAttackEvent
 		base.Display();
 		if (!(actor != affectedSide) && fireAttack.weaponType == FireAttackWeaponType.SmallArms && fireAttack.originalDR == 12 && !((RallyPhaseSSR0001)ww2t.scenarioPlayer.rallyPhase).HasAmmunitionBoatArrived())
 		{
-			List<Unit> list = ww2t.dice.RandomSelectUnits(fireGroup.mmcs);
-			foreach (Unit item in list.ToArray())
+			List<Unit> selectedUnits = ww2t.dice.RandomSelectUnits(fireGroup.mmcs);
+			foreach (Unit unit in selectedUnits.ToArray())
 			{
-				List<Unit> list2 = item.ReplaceUnit();
-				ViewEvent viewEvent = new ViewEvent(item.location);
+				List<Unit> replacingUnits = unit.ReplaceUnit();
+				ViewEvent viewEvent = new ViewEvent(unit.location);
 				viewEvent.AddLine();
 				viewEvent.AddValue("Unit replaced due to Ammunition Shortage", Color.black);
-				viewEvent.AddValue(item.nationality, Color.blue);
+				viewEvent.AddValue(unit.nationality, Color.blue);
 				viewEvent.AddLine();
-				viewEvent.AddValue("Affected unit #" + item.id);
+				viewEvent.AddValue("Affected unit #" + unit.id);
 				viewEvent.AddLine();
-				string text = string.Empty;
-				foreach (Unit item2 in list2)
+				string replacingUnitIDs = string.Empty;
+				foreach (Unit replacingUnit in replacingUnits)
 				{
-					text += "#" + item2.id + " ";
+					replacingUnitIDs += "#" + replacingUnit.id + " ";
 				}
-				viewEvent.AddValue("Replaced by " + text);
+				viewEvent.AddValue("Replaced by " + replacingUnitIDs);
 				ww2t.game.vM.Display("ShowEvent", new object[1] { viewEvent });
 			}
 		}
