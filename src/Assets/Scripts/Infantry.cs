@@ -208,12 +208,11 @@ public class Infantry : Unit {
 	}
 	
 	virtual public float GetPPMFMalus() {
-		float num = this.pp;
-		float num2 = this.GetIPC();
+		float ipc = this.GetIPC();
 		if (isExhausted) {
-			num2 -= 1f;
+			ipc -= 1f;
 		}
-		return Mathf.Max((num - num2), 0f);
+		return Mathf.Max((this.pp - ipc), 0f);
 	}
 
 	override public void Refresh() {
@@ -226,8 +225,7 @@ public class Infantry : Unit {
 	}
 
 	private void CancelFireLane() {
-		SupportWeapon[] array = supportWeapons.ToArray();
-		foreach (SupportWeapon supportWeapon in array) {
+		foreach (SupportWeapon supportWeapon in supportWeapons.ToArray()) {
 			if (supportWeapon.hasFireLane) {
 				Report(new object[] { ReportEvent.FIRE_LANE_CANCELLED_ID, supportWeapon.id });
 				supportWeapon.RemoveFireLane();
@@ -236,8 +234,7 @@ public class Infantry : Unit {
 	}
 
 	private void RemoveDCIntendedToPlace() {
-		SupportWeapon[] array = supportWeapons.ToArray();
-		foreach (SupportWeapon supportWeapon in array) {
+		foreach (SupportWeapon supportWeapon in supportWeapons.ToArray()) {
 			if (supportWeapon.Is(typeof(DemolitionCharge))) {
 				DemolitionCharge dc = (DemolitionCharge) supportWeapon;
 				if (dc.isIntendedToPlace) {

@@ -52,17 +52,17 @@ public class PlayerCounter : Counter {
 	}
 
 	override public Vector2 GetPositionInHex() {
-		Vector2 vector = POSITION_IN_HEX[typeof(PlayerCounter).ToString()];
-		float num = 1f;
+		Vector2 positionInHex = POSITION_IN_HEX[typeof(PlayerCounter).ToString()];
+		float sideFactor = 1f;
 		if (owner == Scenario.SCENARIO_ATTACKER) {
-			num = -1f;
+			sideFactor = -1f;
 		}
-		return new Vector2(hex.xCenter + ((vector.x * num)), hex.yCenter + vector.y);
+		return new Vector2(hex.xCenter + ((positionInHex.x * sideFactor)), hex.yCenter + positionInHex.y);
 	}
 
 	public Vector2 GetWorldPosition() {
-		Vector2 vector = this.GetPositionInHex();
-		return new Vector2(vector.x * Map.SCALE, vector.y * Map.SCALE);
+		Vector2 positionInHex = this.GetPositionInHex();
+		return new Vector2(positionInHex.x * Map.SCALE, positionInHex.y * Map.SCALE);
 	}
 
 	public bool IsOffboard() {
@@ -79,10 +79,8 @@ public class PlayerCounter : Counter {
 
 	public void Report(params object[] parameters) {
 		string result = string.Empty;
-		object[] array = parameters;
-		for (int i = 0; i < array.Length; i++) {
-			object obj = array[i];
-			result += (obj + ",");
+		for (int i = 0; i < parameters.Length; i++) {
+			result += (parameters[i] + ",");
 		}
 		result = result.TrimEnd(new char[] {','});
 		reportedEvents.Add(result);

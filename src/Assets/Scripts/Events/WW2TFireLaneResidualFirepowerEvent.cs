@@ -29,8 +29,7 @@ public class WW2TFireLaneResidualFirepowerEvent : WW2TEvent
 
 	public override void Display()
 	{
-		FireLaneResidualFirepower[] array = location.GetFireLaneResidualFirepowers().ToArray();
-		foreach (FireLaneResidualFirepower fireLaneResidualFirepower in array)
+		foreach (FireLaneResidualFirepower fireLaneResidualFirepower in location.GetFireLaneResidualFirepowers().ToArray())
 		{
 			fireLaneResidualFirepower.Resolve();
 		}
