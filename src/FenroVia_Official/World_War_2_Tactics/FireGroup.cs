@@ -148,7 +148,7 @@ public class FireGroup {
                 }
                 if (canDo) { 
 					FireGroupFP fGFP = new FireGroupFP(mmc);
-					if (infantryLosingInherentFirepower.Contains((Infantry)mmc) || mmc.hasLostInherentFirepower) {
+					if (infantryLosingInherentFirepower.Contains(mmc) || mmc.hasLostInherentFirepower) {
 						fGFP.SetBaseValue(0);
                         tooltip = Tooltip.TOOLTIP_FIRE_UNIT_HS_WEAPON_USED;
                         canDo = false;
@@ -344,7 +344,7 @@ public class FireGroup {
             }
             else if ((fireAttack.type == FireAttackType.AdvancingFire || fireAttack.type == FireAttackType.PlacedDC))
             {
-                if (!((SupportWeapon)sw).isBoundingFire && !((SupportWeapon)sw).Is(typeof(DemolitionCharge)) && !((SupportWeapon)sw).Is(typeof(Flamethrower))) {
+                if (!sw.isBoundingFire && !sw.Is(typeof(DemolitionCharge)) && !sw.Is(typeof(Flamethrower))) {
                     fireGroupFP.SetFPModifier(FPModifier.ADVANCING_FIRE());
                 }
             }
@@ -377,7 +377,7 @@ public class FireGroup {
             }
 			if (canDo) {
 				if (dist <= sw.GetRange()) {
-                    if (!sw.Is(typeof(Flamethrower)) && !((SupportWeapon)sw).Is(typeof(DemolitionCharge))) {
+                    if (!sw.Is(typeof(Flamethrower)) && !sw.Is(typeof(DemolitionCharge))) {
 						// Point Blank
 						if (fALocation.location == sw.location) {
 							fireGroupFP.SetFPModifier(fALocation, FPModifier.TPB_FIRE());
@@ -411,11 +411,11 @@ public class FireGroup {
 						}
 					}
 					// SMC
-					if (((SupportWeapon)sw).isPossessed) {
-						if (((SupportWeapon)sw).isPossessedByInfantry.Is(typeof(SMC))) {
+					if (sw.isPossessed) {
+						if (sw.isPossessedByInfantry.Is(typeof(SMC))) {
 							fireGroupFP.SetFPModifier(FPModifier.SMC_FIRE());
 						}
-						if (((SupportWeapon)sw).isPossessedByInfantry.isPinned) {
+						if (sw.isPossessedByInfantry.isPinned) {
 							fireGroupFP.SetFPModifier(FPModifier.PINNED_FIRE());
 						}
 					}
@@ -449,7 +449,7 @@ public class FireGroup {
 					fireGroupFP.SetFPModifier(FPModifier.FP_FIRE());
 				}
 			} else if (fireAttack.type == FireAttackType.AdvancingFire) {
-				if (!((Infantry)mmc).isBoundingFire) {
+				if (!mmc.isBoundingFire) {
 					fireGroupFP.SetFPModifier(FPModifier.ADVANCING_FIRE());
 				}
 			} else if (fireAttack.type == FireAttackType.FirstFire && mmc.hasFinalFired) {

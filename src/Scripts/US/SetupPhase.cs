@@ -11,7 +11,7 @@ public class SetupPhase : AbstractPhase
 
 		foreach (Rule rule in rules)
 		{
-			ww2t.Add((Fact)rule);
+			ww2t.Add(rule);
 		}
 	}
 

@@ -18,7 +18,7 @@ public abstract class AbstractPhase : AbstractFact, Phase
 	{
 		foreach (Rule r in rules)
 		{
-			ww2t.Remove((Fact)r);
+			ww2t.Remove(r);
 		}
 	}
 

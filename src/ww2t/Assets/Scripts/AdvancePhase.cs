@@ -19,7 +19,7 @@ public class AdvancePhase : AbstractPhase
 		rules.Add(new CrestRule(this));
 		foreach (Rule r in rules)
 		{
-			this.ww2t.Add((Fact)r);
+			this.ww2t.Add(r);
 		}
 	}
 

@@ -21,7 +21,7 @@ public class DefensiveFirePhase : AbstractPhase
 		rules.Add(new ChangeAmmoRule(this, null));
 		foreach (Rule r in rules)
 		{
-			this.ww2t.Add((Fact)r);
+			this.ww2t.Add(r);
 		}
 	}
 

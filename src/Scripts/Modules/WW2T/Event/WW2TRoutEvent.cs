@@ -94,7 +94,7 @@ public class WW2TRoutEvent : WW2TEvent {
       string defender = actor == ww2t.scenario.attacker ? ww2t.scenario.defender : ww2t.scenario.attacker;
       string defenderNationality = ww2t.scenario.GetNationalityBySide(defender);
       // check for interdiction in Open Ground
-      if (((Location)ms.GetLastLocation()).hex.IsOpenGroundForMovement() || rowHouseBypassVertex != null) {
+      if (ms.GetLastLocation().hex.IsOpenGroundForMovement() || rowHouseBypassVertex != null) {
         Leader leaderForNMC = null;
         foreach (Unit unit in ms.GetUnits()) {
           if (unit.Is(typeof(Leader))) {
@@ -177,9 +177,9 @@ public class WW2TRoutEvent : WW2TEvent {
       if (!losUnit.unit.isBroken && !losUnit.unit.isExhausted && !losUnit.unit.isInMelee) {
         LineOfSight los = null;
         if (rowHouseBypassVertex != null) {
-          los = new LineOfSight(ww2t, losUnit.unit.location, unit.location, rowHouseBypassVertex.direction, (Unit)losUnit.unit, false);
+          los = new LineOfSight(ww2t, losUnit.unit.location, unit.location, rowHouseBypassVertex.direction, losUnit.unit, false);
         } else {
-          los = new LineOfSight(ww2t, losUnit.unit.location, unit.location, (Unit)losUnit.unit, false, true, false);
+          los = new LineOfSight(ww2t, losUnit.unit.location, unit.location, losUnit.unit, false, true, false);
         }
         if (los.hasLOS) {
           if (los.hindranceDRM == 0) {

@@ -354,7 +354,7 @@ public class PrepFireRule : AbstractPhaseRule
                     {
                         if (sw.location.terrain.Is(typeof(Wood)) || sw.location.terrain.Is(typeof(Building)))
                         {
-                            ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.attacker, (Weapon)sw, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
+                            ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.attacker, sw, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
                         }
                     }
                 }
@@ -366,7 +366,7 @@ public class PrepFireRule : AbstractPhaseRule
                 //we force a CA change on all the guns in the attack (fire or ff)
                 foreach (Gun gun in fireGroup.guns)
                 {
-                    ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.actor, (Weapon)gun, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
+                    ww2t.scenario.QueueEventFirst(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, ww2t.scenario.actor, ww2t.scenario.actor, gun, fireAttack.target.fireAttackTargetLocations, SetCAEventCase.FireAttack));
                 }
 
             }

@@ -241,7 +241,7 @@ public class PushGunRule : AbstractPhaseRule
                 canDo = false;
             }
 
-            if (canDo && !pushingUnits.Contains((Unit)this.gun.isPossessedByInfantry))
+            if (canDo && !pushingUnits.Contains(this.gun.isPossessedByInfantry))
             {
                 tooltip = Tooltip.TOOLTIP_PUSH_GUN_OPERATOR;
                 canDo = false;
@@ -479,7 +479,7 @@ public class PushGunRule : AbstractPhaseRule
 
                 ww2t.scenario.QueueEvent(new WW2TResidualFirepowerEvent(WW2TEvent.NON_BLOCKING, ww2t.scenario.attacker, manhandlingLocation));
                 ww2t.scenario.QueueEvent(new WW2TFireLaneResidualFirepowerEvent(WW2TEvent.NON_BLOCKING, ww2t.scenario.attacker, manhandlingLocation));
-                ww2t.scenario.QueueEvent(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, actor, actor, (Weapon)gun, new Dictionary<Location, FireAttackTargetLocation>(), SetCAEventCase.PushGun));
+                ww2t.scenario.QueueEvent(new WW2TSetCoveredArcEvent(WW2TEvent.BLOCKING, actor, actor, gun, new Dictionary<Location, FireAttackTargetLocation>(), SetCAEventCase.PushGun));
                 WW2TAcquireMovingTargetEvent.TestAndRaiseEvent(ww2t, movingStack, ww2t.scenario.defender, ww2t.scenario.attacker, false);
                 ww2t.scenario.QueueEvent(new WW2TMFExpenditureInMovementPhaseEvent(WW2TEvent.BLOCKING, ww2t.scenario.attacker,
                         "Push Gun", originLocation, manhandlingLocation, mfCost));
