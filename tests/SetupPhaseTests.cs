@@ -159,6 +159,17 @@ public class SetupPhaseTests
 		h.Do("click Remove\\nDummy Unit");
 		Assert.Null(w.scenario.GetCounterByID(18));
 		Assert.Equal(1, area.GetConcealmentPoints(R));
+
+		// squad 7 split from its concealed stack with leader 10 joins the concealed dummy for no point; elsewhere it needs one
+		Select(w, R, -1, 7, 10);
+		h.Do("click (Un-)Conceal\\nUnit");
+		Assert.Equal(0, area.GetConcealmentPoints(R));
+		Select(w, R, 91, 7);
+		Assert.Equal("Not enough Concealment Points to split Units", Tooltip(h, "Setup Unit"));
+		Select(w, R, 92, 7);
+		h.Do("click Setup Unit");
+		Assert.Equal(92, Unit(w, 7).locationID);
+		Assert.Equal(0, area.GetConcealmentPoints(R));
 	}
 
 	[Fact]

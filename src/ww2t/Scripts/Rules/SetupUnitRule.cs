@@ -111,15 +111,6 @@ public class SetupUnitRule : AbstractPhaseRule {
 				}
 			}		
 			
-			subtractConcealmentPoint = false;
-			if ( canDo && movingInUnitWhenSplitConcealed && stayingInUnitWhenSplitConcealed) {
-				subtractConcealmentPoint = true;
-				if (setupArea.GetConcealmentPoints(actor) == 0 && !addConcealmentPoint) {
-					tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
-					canDo = false;
-				}
-			}
-			
 			addConcealmentPoint = false;
 			if (canDo) {			
 				foreach (Unit stayingInUnit in location.GetUnits(actor)) {
@@ -127,6 +118,15 @@ public class SetupUnitRule : AbstractPhaseRule {
 						addConcealmentPoint = true;
 						break;
 					}
+				}
+			}
+			
+			subtractConcealmentPoint = false;
+			if ( canDo && movingInUnitWhenSplitConcealed && stayingInUnitWhenSplitConcealed) {
+				subtractConcealmentPoint = true;
+				if (setupArea.GetConcealmentPoints(actor) == 0 && !addConcealmentPoint) {
+					tooltip = Tooltip.TOOLTIP_SETUP_SPLIT_CONCEALED;
+					canDo = false;
 				}
 			}
 						
