@@ -34,7 +34,7 @@ public class ScenarioEditorTests
 				Type("SelectHex true false true 8 6"), "click Add Setup Area",
 				Type("DeselectAll true false true"), "click Add Unit", Type("SelectSetupArea true false true 17"), "click Remove Setup Area",
 				Type("SelectHex true false true 3 5"), "click Add Unit",
-				Type("SelectCounter true false true 18 false"), Type("SelectSetupArea true false true 16"), "click Assign Setup Cond",
+				Type("SelectCounter true false true 18 false"), Type("SelectSetupArea true false true 16"), "click Assign Setup Cond", Type("SetConcealmentPoints true false true 3"),
 				Type("SelectCounter true false true 18 false"),
 				Type("SelectCounter true false true 3 false"), "click Remove Counter",
 				Type("SelectCounter true false true 4 false"), Type("SelectCounter true false true 6 true"), "click Assign SW",
@@ -53,6 +53,7 @@ public class ScenarioEditorTests
 			Scenario s = h.game.ww2t.scenario;
 			Assert.Equal(new int[] { 0, 1, 2, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 18, 19 }, s.counters.Select(c => c.id));
 			Assert.Equal(new List<int> { 29, 30 }, ((SetupArea)s.GetCounterByID(16)).locationIDs);
+			Assert.Equal(3, ((SetupArea)s.GetCounterByID(16)).GetConcealmentPoints(WW2T.ACTOR_ENGINE));
 			Squad added = (Squad)s.GetCounterByID(18);
 			Assert.Equal(new object[] { "German", Scenario.SCENARIO_ATTACKER, "1", 29, 16 }, new object[] { added.nationality, added.owner, added.clazz, added.locationID, added.setupCondition.setupAreaID });
 			Assert.Equal(19, s.GetCounterByID(6).locationID);

@@ -131,6 +131,7 @@ public class ScenarioEditor: AbstractFact {
 		SetupArea setupArea = ww2t.selection.GetSetupArea(actor);
 		if (setupArea != null) {
 			int points = int.Parse(points_);
+			setupArea.AddConcealmentPoints(actor, points - setupArea.GetConcealmentPoints(actor));
 			setupArea.Refresh();
 			vM.Log("Set Concealment Points of Setup Area to : " + points.ToString());
 		} else {
